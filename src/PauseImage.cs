@@ -1,0 +1,21 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no per-frame behaviour. Its one method only prints a log line.
+/// </summary>
+public class PauseImage : MonoBehaviour {
+	
+	// Use this for initialization
+	void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+	
+	void onMouseDown () {
+		print ("paused ");
+	}
+}
