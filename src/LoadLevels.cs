@@ -252,6 +252,15 @@ public class LoadLevels : MonoBehaviour {
 		
 	}
 	
+	void OnDestroy () {
+		StoreEvents.OnMarketItemsRefreshFinished -= onMarketItemsRefreshFinished;
+		StoreEvents.OnMarketPurchase -= onMarketPurchase;
+		StoreEvents.OnGoodBalanceChanged -= onGoodBalanceChanged;
+		StoreEvents.OnCurrencyBalanceChanged -= onCurrencyBalanceChanged;
+		LevelUpEvents.OnGateOpened -= onGateOpened;
+		StoreEvents.OnItemPurchased -= onItemPurchased;
+	}
+	
 	/// <summary>
 	/// Picks the message from which lists are filled. If both are empty, the text keeps its
 	/// previous value but the panel is still shown.

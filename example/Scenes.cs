@@ -1,0 +1,240 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The engine's part: builds each scene and prefab in code, with just the objects and components
+/// the game's scripts look up, named as they name them.
+/// </summary>
+public static class Scenes {
+
+	/// <summary>
+	/// The road of level1.json: two lanes east (route 0 above route 1) and one lane north, crossing
+	/// at x 3.5. Lane points are parallel, so the same index stands at the same x on both lanes.
+	/// </summary>
+	static readonly float[] eastX = { -7, -5, -3, -1, 1.4f, 3.5f, 5.5f, 7.5f };
+	static readonly float[] eastY = { -1, -2.5f };
+	static readonly float[] northY = { -6.5f, -4.5f, -2.5f, -1, 1, 3, 5, 7 };
+	const float northX = 3.5f;
+	const int busStop = 4;
+
+	public static void Register () {
+		Engine.Scenes["help"] = BuildHelp;
+		Engine.Scenes["levelMenu"] = BuildMenu;
+		for (int level = 1; level <= 5; level++) {
+			int number = level;
+			Engine.Scenes["Level" + level] = () => BuildLevel (number);
+		}
+		AddVehicle ("bike1", 1.0f, 0.5f, 2.2f, false, false);
+		AddVehicle ("auto", 1.2f, 0.7f, 2.0f, false, false);
+		AddVehicle ("sedan", 1.6f, 0.8f, 2.0f, false, false);
+		AddVehicle ("TestCar", 1.6f, 0.8f, 2.0f, false, false);
+		AddVehicle ("Bus", 2.4f, 1.0f, 1.6f, true, false);
+		AddVehicle ("ambulance", 1.8f, 0.9f, 2.4f, false, true);
+
+		GameObject pedestrian = Make ("Pedestrian", null, 0, 0);
+		PedestrianController walker = pedestrian.AddComponent<PedestrianController> ();
+		walker.minDistance = 0.1f;
+		walker.halfWidth = 0.2f;
+		pedestrian.AddComponent<Animator> ();
+		pedestrian.AddComponent<CircleCollider2D> ().radius = 0.3f;
+		Engine.AddPrefab ("others/Pedestrian", pedestrian);
+
+		GameObject marker = Make ("marker", null, 0, 0);
+		marker.AddComponent<DestroySelf> ();
+		Trigger (marker.AddComponent<CircleCollider2D> (), 0.3f);
+		Engine.AddPrefab ("flag_marker/marker", marker);
+
+		foreach (string popup in new[] { "plus_one", "plus_three", "plus_five", "plus_thirty" }) {
+			GameObject image = Make (popup, null, 0, 0);
+			image.AddComponent<DestroyAnimObject> ();
+			image.AddComponent<Animator> ().endEvent = "onAnimEnd";
+			Engine.AddPrefab ("images/" + popup, image);
+		}
+	}
+
+	static GameObject Make (string name, Transform parent, float x, float y, float angle = 0) {
+		GameObject gameObject = new GameObject (name);
+		gameObject.transform.parent = parent;
+		gameObject.transform.localPosition = new Vector3 (x, y, 0);
+		gameObject.transform.localEulerAngles = new Vector3 (0, 0, angle);
+		return gameObject;
+	}
+
+	static GameObject Label (string name, Transform parent = null) {
+		GameObject label = Make (name, parent, 0, 0);
+		label.AddComponent<Text> ();
+		return label;
+	}
+
+	static void Trigger (Collider2D collider, float radius) {
+		collider.isTrigger = true;
+		((CircleCollider2D)collider).radius = radius;
+	}
+
+	static void BuildHelp () {
+		HelpController controller = Make ("HelpController", null, 0, 0).AddComponent<HelpController> ();
+		controller.helpObjects = new GameObject[8];
+		for (int i = 0; i < 8; i++) {
+			controller.helpObjects[i] = Make ("Help" + (i + 1), null, 0, 0);
+			controller.helpObjects[i].SetActive (false);
+		}
+		Label ("ButtonText");
+		Label ("HelpText");
+	}
+
+	static void BuildMenu () {
+		LoadLevels menu = Make ("LevelMenu", null, 0, 0).AddComponent<LoadLevels> ();
+		foreach (string name in new[] { "CoinsText", "ChooseLevel", "IAP1000Text", "IAP2000Text", "AdText", "LeaderBoardText",
+			"LevelTimerText1", "LevelTimerText2", "LevelTimerText3", "LevelTimerText4", "LevelTimerText5",
+			"RankLevel1", "RankLevel2", "RankLevel3", "RankLevel4", "RankLevel5" }) {
+			Label (name);
+		}
+		Dictionary<string, string[]> panels = new Dictionary<string, string[]> {
+			{ "ConfirmationPanel", new[] { "ConfirmationText", "ConfirmOKText", "ConfirmCancelText" } },
+			{ "IAPConfirmationPanel", new[] { "IAPConfirmationText", "IAPOKText", "IAPCancelText" } },
+			{ "MessagePanel", new[] { "MessageText", "MessageOKText" } },
+			{ "SheriffPanel", new[] { "SheriffText", "SheriffOKText" } }
+		};
+		foreach (KeyValuePair<string, string[]> panel in panels) {
+			Transform parent = Make (panel.Key, null, 0, 0).transform;
+			foreach (string name in panel.Value) {
+				Label (name, parent);
+			}
+		}
+		Make ("SoundButton", null, 0, 0).AddComponent<AudioSource> ();
+		menu.soundOn = Make ("soundOn", null, 0, 0);
+		menu.soundOff = Make ("soundOff", null, 0, 0);
+		Make ("ButtonL4", null, 0, 0).AddComponent<Button> ();
+		Make ("ButtonL5", null, 0, 0).AddComponent<Button> ();
+		Make ("LockImage4", null, 0, 0);
+		Make ("LockImage5", null, 0, 0);
+		Make ("AdButton", null, 0, 0).AddComponent<Button> ();
+	}
+
+	static void BuildLevel (int level) {
+		Make ("Camera", null, 0, 0).AddComponent<Camera> ().orthographicSize = 5;
+		GameObject score = Label ("Score");
+		score.transform.position = new Vector3 (-7, 4.2f, 0);
+		Scoring scoring = score.AddComponent<Scoring> ();
+		scoring.soomlaLevel = level;
+		scoring.levelDataFileName = "level1";
+		Label ("TimeLeft").transform.position = new Vector3 (0, 4.2f, 0);
+		Make ("PauseButton", null, 7.5f, 4.2f);
+		Make ("Badge", null, 5, 4.2f);
+
+		Transform gameOver = Make ("Canvas1", null, 0, 0).transform;
+		foreach (string name in new[] { "GameOver", "RestartText", "ExitText1", "TimeSpent" }) {
+			Label (name, gameOver);
+		}
+		GameObject refill = Make ("RefillButton", gameOver, 0, 0);
+		refill.AddComponent<Button> ();
+		Label ("RefillText", refill.transform);
+
+		Transform pause = Make ("Canvas2", null, 0, 0).transform;
+		Label ("ResumeText", pause);
+		Label ("ExitText", pause);
+		GameObject delete = Make ("DeleteVehicle", pause, 0, 0);
+		delete.AddComponent<Button> ();
+		Label ("DeleteVehicleText", delete.transform);
+
+		BuildRoad ();
+	}
+
+	static void BuildRoad () {
+		NavPoint[,] east = new NavPoint[eastY.Length, eastX.Length];
+		for (int route = 0; route < eastY.Length; route++) {
+			for (int i = 0; i < eastX.Length; i++) {
+				east[route, i] = Point ("Nav_East_" + route + "_" + i, eastX[i], eastY[route]);
+				east[route, i].directionIds[0] = i;
+				east[route, i].routes[0] = route;
+				east[route, i].isRouteChangeAllowed = i != busStop && i != busStop + 1;
+			}
+			for (int i = 0; i + 1 < eastX.Length; i++) {
+				east[route, i].next[0] = east[route, i + 1];
+				if (route > 0) {
+					east[route, i].nextLower[0] = east[route - 1, i + 1];
+				}
+				if (route + 1 < eastY.Length) {
+					east[route, i].nextHigher[0] = east[route + 1, i + 1];
+				}
+			}
+		}
+		east[0, busStop].isBusStop = true;
+
+		NavPoint previous = null;
+		for (int i = 0; i < northY.Length; i++) {
+			int lane = System.Array.IndexOf (eastY, northY[i]);
+			NavPoint point = lane >= 0 ? east[lane, busStop + 1] : Point ("Nav_North_" + i, northX, northY[i]);
+			point.directionIds[1] = i;
+			point.routes[1] = 0;
+			if (previous != null) {
+				previous.next[1] = point;
+			}
+			previous = point;
+		}
+
+		Make ("SpawnEast", null, -10, -1);
+		Make ("SpawnNorth", null, northX, -9.5f, 90);
+		Exit ("ExitEast", 0, 9, -1.75f, 4, 4);
+		Exit ("ExitNorth", 1, northX, 8.5f, 3, 4);
+		Make ("PedestrianArea", null, -0.5f, 1);
+	}
+
+	static NavPoint Point (string name, float x, float y) {
+		GameObject gameObject = Make (name, null, x, y);
+		Trigger (gameObject.AddComponent<CircleCollider2D> (), 0.5f);
+		NavPoint point = gameObject.AddComponent<NavPoint> ();
+		for (int direction = 0; direction < point.directionIds.Length; direction++) {
+			point.directionIds[direction] = -1;
+			point.routes[direction] = -1;
+		}
+		return point;
+	}
+
+	static void Exit (string name, int direction, float x, float y, float width, float height) {
+		GameObject exit = Make (name, null, x, y);
+		exit.AddComponent<UpdateScoreDestroy> ().direction = direction;
+		BoxCollider2D box = exit.AddComponent<BoxCollider2D> ();
+		box.size = new Vector2 (width, height);
+		box.isTrigger = true;
+	}
+
+	/// <summary>
+	/// A vehicle prefab: the body, then its children in the order VehicleController reads them
+	/// (0 Navigator, 1 control mark, 2 stuck mark), its outline points and the route symbol.
+	/// </summary>
+	static void AddVehicle (string name, float length, float width, float speed, bool isPublicTransport, bool isEmergencyOrVip) {
+		GameObject vehicle = Make (name, null, 0, 0);
+		VehicleController controller = vehicle.AddComponent<VehicleController> ();
+		controller.moveSpeed = speed;
+		controller.minDistance = 0.5f;
+		controller.halfWidth = isPublicTransport ? 0.2f : width / 2;
+		controller.isPublicTransport = isPublicTransport;
+		controller.isEmergencyOrVip = isEmergencyOrVip;
+		controller.defaultSprite = new Sprite { name = name };
+		controller.controlSprite = new Sprite { name = name + "_control" };
+		vehicle.AddComponent<SpriteRenderer> ().sprite = controller.defaultSprite;
+		vehicle.AddComponent<BoxCollider2D> ().size = new Vector2 (length, width);
+		vehicle.AddComponent<AudioSource> ();
+
+		float front = length / 2, side = width / 2;
+		GameObject navigator = Make ("Navigator", vehicle.transform, front, 0);
+		navigator.AddComponent<Navigator> ();
+		Trigger (navigator.AddComponent<CircleCollider2D> (), 0.3f);
+		Make ("ControlMark", vehicle.transform, 0, 0).SetActive (false);
+		Make ("StuckMark", vehicle.transform, 0, 0).SetActive (false);
+		Make ("frontCircle", vehicle.transform, front + 0.1f, 0);
+		Make ("rearCircle", vehicle.transform, -front - 0.1f, 0);
+		Make ("leftRear", vehicle.transform, -front, side);
+		Make ("leftFront", vehicle.transform, front, side);
+		Make ("rightRear", vehicle.transform, -front, -side);
+		Make ("rightFront", vehicle.transform, front, -side);
+		Make ("leftCenter", vehicle.transform, 0, side);
+		Make ("rightCenter", vehicle.transform, 0, -side);
+		GameObject symbol = Make ("RouteSymbol", vehicle.transform, 0, 0);
+		symbol.AddComponent<SpriteRenderer> ();
+		symbol.AddComponent<RouteSymbol> ();
+		Engine.AddPrefab ("vehicles/" + name, vehicle);
+	}
+}
