@@ -15,6 +15,7 @@ public abstract class Fresh {
 		Scenes.Register ();
 		PlayerPrefs.DeleteAll ();
 		Time.timeScale = 1;
+		Engine.QuitCalled = false;
 		AudioListener.volume = 1;
 		SoomlaStore.MarketPays = false;
 		UnityEngine.Random.InitState (7);

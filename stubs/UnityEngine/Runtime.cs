@@ -190,7 +190,7 @@ namespace UnityEngine {
 		/// </summary>
 		public static void OpenURL (string url) { Console.WriteLine ("OpenURL " + url); }
 
-		public static void Quit () { Engine.quitCalled = true; }
+		public static void Quit () { Engine.QuitCalled = true; }
 	}
 
 	public static class Debug {
