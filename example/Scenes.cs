@@ -17,8 +17,10 @@ public static class Scenes {
 	static readonly float[] northY = { -6.5f, -4.5f, -2.5f, -1, 1, 3, 5, 7 };
 	const float northX = 3.5f;
 	const int busStop = 4;
+	const int navigatorLayer = 8;
 
 	public static void Register () {
+		Physics2D.IgnoreLayerCollision (navigatorLayer, navigatorLayer);
 		Engine.Scenes["help"] = BuildHelp;
 		Engine.Scenes["levelMenu"] = BuildMenu;
 		for (int level = 1; level <= 5; level++) {
@@ -150,6 +152,8 @@ public static class Scenes {
 				east[route, i].routes[0] = route;
 				east[route, i].isRouteChangeAllowed = i != busStop && i != busStop + 1;
 			}
+		}
+		for (int route = 0; route < eastY.Length; route++) {
 			for (int i = 0; i + 1 < eastX.Length; i++) {
 				east[route, i].next[0] = east[route, i + 1];
 				if (route > 0) {
@@ -220,6 +224,7 @@ public static class Scenes {
 
 		float front = length / 2, side = width / 2;
 		GameObject navigator = Make ("Navigator", vehicle.transform, front, 0);
+		navigator.layer = navigatorLayer;
 		navigator.AddComponent<Navigator> ();
 		Trigger (navigator.AddComponent<CircleCollider2D> (), 0.3f);
 		Make ("ControlMark", vehicle.transform, 0, 0).SetActive (false);

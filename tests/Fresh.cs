@@ -1,5 +1,6 @@
 using Soomla.Store;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior (DisableTestParallelization = true)]
@@ -29,5 +30,31 @@ public abstract class Fresh {
 
 	protected static T Find<T> (string name) where T : class {
 		return GameObject.Find (name).GetComponent<T> ();
+	}
+
+	/// <summary>
+	/// The text of a label, shown or hidden.
+	/// </summary>
+	protected static string TextOf (string name) {
+		return ((Text)System.Array.Find (Resources.FindObjectsOfTypeAll (typeof (Text)), t => t.name == name)).text;
+	}
+
+	protected static bool IsActive (string name) { return GameObject.Find (name) != null; }
+
+	protected static LoadLevels Menu () {
+		Engine.LoadScene ("levelMenu");
+		Engine.Step ();
+		return Object.FindObjectsOfType<LoadLevels> ()[0];
+	}
+
+	/// <summary>
+	/// Level 1 opened from the menu, as a player does, with that many coins.
+	/// </summary>
+	protected static Scoring Level (int coins = 0) {
+		LoadLevels menu = Menu ();
+		StoreInventory.GiveItem ("coin_currency_ID", coins);
+		menu.loadLevel (1);
+		Engine.Step ();
+		return Find<Scoring> ("Score");
 	}
 }

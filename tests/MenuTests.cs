@@ -1,21 +1,12 @@
 using System;
 using System.IO;
+using Soomla.Levelup;
 using Soomla.Store;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 public class MenuTests : Fresh {
-
-	static LoadLevels Menu () {
-		Engine.LoadScene ("levelMenu");
-		Engine.Step ();
-		return UnityEngine.Object.FindObjectsOfType<LoadLevels> ()[0];
-	}
-
-	static string TextOf (string name) { return Find<Text> (name).text; }
-
-	static bool IsActive (string name) { return GameObject.Find (name) != null; }
 
 	[Fact]
 	public void TutorialStepsThroughEightHelpsThenOpensMenuForGood () {
@@ -44,15 +35,19 @@ public class MenuTests : Fresh {
 
 	[Fact]
 	public void MenuStartShowsBalanceLabelsBestTimesLocksSoundAndSignIn () {
-		PlayerPrefs.SetInt ("balance.coin_currency_ID", 120);
-		PlayerPrefs.SetInt ("level.slowest.level2", 3725000);
+		Menu ();
+		StoreInventory.GiveItem ("coin_currency_ID", 120);
+		Level played = SoomlaLevelUp.GetLevel ("level2");
+		played.Start ();
+		Engine.Run (3);
+		played.End (true);
 		PlayerPrefs.SetFloat ("audio", 0);
 		Menu ();
 		Assert.Equal ("120", TextOf ("CoinsText"));
 		Assert.Equal ("Choose a level", TextOf ("ChooseLevel"));
 		Assert.Equal ("Leaderboard", TextOf ("LeaderBoardText"));
 		Assert.Equal ("00:00:00", TextOf ("LevelTimerText1"));
-		Assert.Equal ("01:02:05", TextOf ("LevelTimerText2"));
+		Assert.Equal ("00:00:03", TextOf ("LevelTimerText2"));
 		Assert.True (IsActive ("LockImage4"));
 		Assert.False (Find<Button> ("ButtonL4").interactable);
 		Assert.False (Find<Button> ("ButtonL5").interactable);

@@ -52,7 +52,7 @@ namespace Soomla.Levelup {
 			}
 		}
 
-		public long GetPlayDurationMillis () { return playing ? (long)((Time.time - startTime) * 1000) : lastDuration; }
+		public long GetPlayDurationMillis () { return playing ? (long)Math.Round ((Time.time - startTime) * 1000) : lastDuration; }
 
 		/// <summary>
 		/// The longest completed play, 0 if none.

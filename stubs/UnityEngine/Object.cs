@@ -54,6 +54,7 @@ namespace UnityEngine {
 	public sealed class GameObject : Object {
 		internal readonly List<Component> components = new List<Component> ();
 		internal bool active = true;
+		public int layer;
 
 		public Transform transform { get; private set; }
 

@@ -113,6 +113,16 @@ namespace UnityEngine {
 	/// Queries see only enabled non-trigger colliders of active objects.
 	/// </summary>
 	public static class Physics2D {
+		internal static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)> ();
+
+		/// <summary>
+		/// As the project's layer collision matrix: colliders on these layers send each other no
+		/// messages.
+		/// </summary>
+		public static void IgnoreLayerCollision (int layer1, int layer2) {
+			ignoredLayers.Add ((layer1, layer2));
+			ignoredLayers.Add ((layer2, layer1));
+		}
 
 		internal static IEnumerable<Collider2D> Solid () { return Engine.Colliders ().Where (c => !c.isTrigger); }
 
