@@ -75,7 +75,7 @@ public static class Program {
 			Console.WriteLine ("  " + button.name + (button.interactable ? " (interactable)" : " (not interactable)"));
 		}
 		foreach (VehicleController vehicle in UnityEngine.Object.FindObjectsOfType<VehicleController> ()) {
-			Console.WriteLine ("  vehicle " + vehicle.name + " at " + (Vector2)vehicle.transform.position);
+			Console.WriteLine ("  vehicle " + vehicle.name + " (sprite " + vehicle.GetComponent<SpriteRenderer> ().sprite.name + ") at " + (Vector2)vehicle.transform.position);
 		}
 		foreach (PedestrianController pedestrian in UnityEngine.Object.FindObjectsOfType<PedestrianController> ()) {
 			Console.WriteLine ("  pedestrian " + pedestrian.name + " at " + (Vector2)pedestrian.transform.position);

@@ -167,6 +167,22 @@ public class LevelTests : Fresh {
 	}
 
 	[Fact]
+	public void SteeringTakesTapsAheadOrBehindButNotSidewaysOrOnThePauseButton () {
+		Level ();
+		VehicleController vehicle = WaitFor (v => v.direction == 0 && v.transform.position.x > -6);
+		Engine.Tap (vehicle.transform.position);
+		Vector2 at = vehicle.transform.position;
+		Engine.Tap (at + new Vector2 (0, 3));
+		Engine.Tap (GameObject.Find ("PauseButton").transform.position + new Vector3 (0.5f, 0, 0));
+		Assert.False (IsActive ("marker(Clone)"));
+		Engine.Tap (at - new Vector2 (2.5f, 0));
+		Assert.True (IsActive ("marker(Clone)"));
+		Engine.Run (1.5f);
+		Assert.True (vehicle.transform.position.x < at.x - 1);
+		Assert.Equal (0, vehicle.transform.eulerAngles.z, 1);
+	}
+
+	[Fact]
 	public void GameOverFreezesTimeAndRefillRestartsTheCountdown () {
 		Level (50);
 		HoldTraffic (25);
@@ -175,6 +191,8 @@ public class LevelTests : Fresh {
 		Assert.Equal ("Game over", TextOf ("GameOver"));
 		Assert.Equal ("Refill time for 50 coins", TextOf ("RefillText"));
 		Assert.True (Find<UnityEngine.UI.Button> ("RefillButton").interactable);
+		Find<Scoring> ("Score").pauseGame ();
+		Assert.False (IsActive ("Canvas2"));
 
 		Find<Scoring> ("Score").refillNResume ();
 		Assert.Equal (0, Coins ());
@@ -205,6 +223,8 @@ public class LevelTests : Fresh {
 		Assert.Equal (paused, (Vector2)vehicle.transform.position);
 		Assert.Equal (timeLeft, TextOf ("TimeLeft"));
 
+		Engine.Tap (vehicle.transform.position);
+		Assert.False (vehicle.transform.GetChild (1).gameObject.activeSelf);
 		scoring.resumeGame ();
 		Assert.Equal (1, Time.timeScale);
 		Assert.False (IsActive ("Canvas2"));

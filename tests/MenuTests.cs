@@ -69,6 +69,9 @@ public class MenuTests : Fresh {
 		Menu ().loadLevel (9);
 		Engine.Step ();
 		Assert.Equal ("levelMenu", Engine.SceneName);
+		Menu ().loadLevel (6);
+		Engine.Step ();
+		Assert.Equal ("levelMenu", Engine.SceneName);
 	}
 
 	[Fact]
@@ -118,6 +121,14 @@ public class MenuTests : Fresh {
 		menu.startIAP ();
 		Assert.Equal ("1000", TextOf ("CoinsText"));
 		Assert.Equal (1000, PlayerPrefs.GetInt ("coins_purchased"));
+		menu.buy2000Coins ();
+		menu.startIAP ();
+		Assert.Equal (3000, PlayerPrefs.GetInt ("coins_purchased"));
+
+		menu.lockImage5 ();
+		menu.startPurchase ();
+		Assert.Equal (2000, PlayerPrefs.GetInt ("coins_purchased"));
+		Assert.Equal ("2000", TextOf ("CoinsText"));
 	}
 
 	[Fact]
