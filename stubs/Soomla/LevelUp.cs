@@ -9,21 +9,21 @@ using UnityEngine;
 namespace Soomla.Levelup {
 
 	public class World {
-		public string ID;
-		public Gate Gate;
-		public readonly List<World> InnerWorlds = new List<World> ();
-		public readonly List<Score> Scores = new List<Score> ();
+		internal string ID;
+		internal Gate Gate;
+		readonly List<World> innerWorlds = new List<World> ();
+		internal readonly List<Score> Scores = new List<Score> ();
 
 		public World (string id, Gate gate = null) {
 			ID = id;
 			Gate = gate;
 		}
 
-		public void AddInnerWorld (World world) { InnerWorlds.Add (world); }
+		public void AddInnerWorld (World world) { innerWorlds.Add (world); }
 
 		public void AddScore (Score score) { Scores.Add (score); }
 
-		internal IEnumerable<World> All () { return new[] { this }.Concat (InnerWorlds.SelectMany (w => w.All ())); }
+		internal IEnumerable<World> All () { return new[] { this }.Concat (innerWorlds.SelectMany (w => w.All ())); }
 	}
 
 	/// <summary>
@@ -61,7 +61,7 @@ namespace Soomla.Levelup {
 	}
 
 	public abstract class Score {
-		public string ID;
+		internal string ID;
 
 		protected Score (string id) { ID = id; }
 
@@ -71,19 +71,19 @@ namespace Soomla.Levelup {
 	}
 
 	public class VirtualItemScore : Score {
-		public string AssociatedItemId;
+		readonly string associatedItemId;
 
 		public VirtualItemScore (string id, string name, bool higherBetter, string associatedItemId) : base (id) {
-			AssociatedItemId = associatedItemId;
+			this.associatedItemId = associatedItemId;
 		}
 
-		public override void Inc (double amount) { StoreInventory.GiveItem (AssociatedItemId, (int)amount); }
+		public override void Inc (double amount) { StoreInventory.GiveItem (associatedItemId, (int)amount); }
 
-		public override void Dec (double amount) { StoreInventory.TakeItem (AssociatedItemId, (int)amount); }
+		public override void Dec (double amount) { StoreInventory.TakeItem (associatedItemId, (int)amount); }
 	}
 
 	public abstract class Gate {
-		public string ID;
+		internal string ID;
 
 		protected Gate (string id) { ID = id; }
 
@@ -101,14 +101,14 @@ namespace Soomla.Levelup {
 	/// Opens once its associated item is bought.
 	/// </summary>
 	public class PurchasableGate : Gate {
-		public string AssociatedItemId;
+		readonly string associatedItemId;
 
-		public PurchasableGate (string id, string associatedItemId) : base (id) { AssociatedItemId = associatedItemId; }
+		public PurchasableGate (string id, string associatedItemId) : base (id) { this.associatedItemId = associatedItemId; }
 
 		public override void Open () {
-			int before = StoreInventory.GetItemBalance (AssociatedItemId);
-			StoreInventory.BuyItem (AssociatedItemId);
-			if (StoreInventory.GetItemBalance (AssociatedItemId) > before) {
+			int before = StoreInventory.GetItemBalance (associatedItemId);
+			StoreInventory.BuyItem (associatedItemId);
+			if (StoreInventory.GetItemBalance (associatedItemId) > before) {
 				ForceOpen ();
 			}
 		}

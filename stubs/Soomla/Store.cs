@@ -11,7 +11,7 @@ namespace Soomla.Store {
 	public abstract class PurchaseType { }
 
 	public class PurchaseWithMarket : PurchaseType {
-		public MarketItem MarketItem;
+		internal MarketItem MarketItem;
 
 		public PurchaseWithMarket (string productId, double price) {
 			MarketItem = new MarketItem { ProductId = productId, MarketPriceMicros = (long)(price * 1000000), MarketCurrencyCode = "$" };
@@ -19,8 +19,8 @@ namespace Soomla.Store {
 	}
 
 	public class PurchaseWithVirtualItem : PurchaseType {
-		public string TargetItemId;
-		public int Amount;
+		internal string TargetItemId;
+		internal int Amount;
 
 		public PurchaseWithVirtualItem (string targetItemId, int amount) {
 			TargetItemId = targetItemId;
@@ -35,15 +35,9 @@ namespace Soomla.Store {
 	}
 
 	public abstract class VirtualItem {
-		public string Name;
-		public string Description;
 		public string ItemId;
 
-		protected VirtualItem (string name, string description, string itemId) {
-			Name = name;
-			Description = description;
-			ItemId = itemId;
-		}
+		protected VirtualItem (string name, string description, string itemId) { ItemId = itemId; }
 	}
 
 	public class VirtualCurrency : VirtualItem {
@@ -51,7 +45,7 @@ namespace Soomla.Store {
 	}
 
 	public abstract class PurchasableVirtualItem : VirtualItem {
-		public PurchaseType PurchaseType;
+		internal PurchaseType PurchaseType;
 
 		protected PurchasableVirtualItem (string name, string description, string itemId, PurchaseType purchaseType) : base (name, description, itemId) {
 			PurchaseType = purchaseType;
@@ -59,8 +53,8 @@ namespace Soomla.Store {
 	}
 
 	public class VirtualCurrencyPack : PurchasableVirtualItem {
-		public int CurrencyAmount;
-		public string CurrencyItemId;
+		internal int CurrencyAmount;
+		internal string CurrencyItemId;
 
 		public VirtualCurrencyPack (string name, string description, string itemId, int currencyAmount, string currencyItemId, PurchaseType purchaseType)
 			: base (name, description, itemId, purchaseType) {

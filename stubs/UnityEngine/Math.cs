@@ -83,7 +83,6 @@ namespace UnityEngine {
 
 		public Bounds (Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
 
-		public Vector3 size { get { return extents * 2; } }
 		public Vector3 min { get { return center - extents; } }
 		public Vector3 max { get { return center + extents; } }
 
@@ -93,9 +92,9 @@ namespace UnityEngine {
 	}
 
 	public struct Color {
-		public float r, g, b, a;
+		public float r, g, b;
 
-		public Color (float r, float g, float b) { this.r = r; this.g = g; this.b = b; a = 1; }
+		public Color (float r, float g, float b) { this.r = r; this.g = g; this.b = b; }
 	}
 
 	public static class Mathf {

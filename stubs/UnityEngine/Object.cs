@@ -114,7 +114,6 @@ namespace UnityEngine {
 
 		public T GetComponent<T> () where T : class { return gameObject.GetComponent<T> (); }
 		public Component GetComponent (Type type) { return gameObject.GetComponent (type); }
-		public Component GetComponentInParent (Type type) { return gameObject.GetComponentInParent (type); }
 	}
 
 	public class Behaviour : Component {

@@ -7,7 +7,6 @@ namespace UnityEngine {
 
 	public abstract class Collider2D : Behaviour {
 		public bool isTrigger;
-		public Vector2 offset;
 
 		public abstract Bounds bounds { get; }
 
@@ -18,7 +17,7 @@ namespace UnityEngine {
 		/// </summary>
 		internal abstract float Entry (Vector2 origin, Vector2 direction);
 
-		internal Vector2 worldCenter { get { return transform.TransformPoint (offset); } }
+		internal Vector2 worldCenter { get { return transform.position; } }
 
 		internal bool Overlaps (Collider2D other) {
 			CircleCollider2D circle = other as CircleCollider2D;
@@ -65,8 +64,8 @@ namespace UnityEngine {
 		public override Bounds bounds {
 			get {
 				Vector2[] corners = {
-					transform.TransformPoint (offset + new Vector2 (size.x / 2, size.y / 2)), transform.TransformPoint (offset + new Vector2 (-size.x / 2, size.y / 2)),
-					transform.TransformPoint (offset + new Vector2 (size.x / 2, -size.y / 2)), transform.TransformPoint (offset + new Vector2 (-size.x / 2, -size.y / 2))
+					transform.TransformPoint (new Vector2 (size.x / 2, size.y / 2)), transform.TransformPoint (new Vector2 (-size.x / 2, size.y / 2)),
+					transform.TransformPoint (new Vector2 (size.x / 2, -size.y / 2)), transform.TransformPoint (new Vector2 (-size.x / 2, -size.y / 2))
 				};
 				Vector2 min = new Vector2 (corners.Min (c => c.x), corners.Min (c => c.y)), max = new Vector2 (corners.Max (c => c.x), corners.Max (c => c.y));
 				return new Bounds ((min + max) * 0.5f, max - min);
