@@ -69,9 +69,9 @@ public static class Scenes {
 		return label;
 	}
 
-	static void Trigger (Collider2D collider, float radius) {
+	static void Trigger (CircleCollider2D collider, float radius) {
 		collider.isTrigger = true;
-		((CircleCollider2D)collider).radius = radius;
+		collider.radius = radius;
 	}
 
 	static void BuildHelp () {

@@ -36,7 +36,7 @@ namespace UnityEngine {
 		/// The components of that type on active objects of the loaded scene.
 		/// </summary>
 		public static T[] FindObjectsOfType<T> () where T : Component {
-			return Engine.objects.Where (o => !o.destroyed && o.activeInHierarchy).SelectMany (o => o.components).OfType<T> ().ToArray ();
+			return Engine.Live (false).OfType<T> ().ToArray ();
 		}
 
 		public static bool operator == (Object a, Object b) {
