@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -21,49 +20,60 @@ public static class Program {
 		}
 	}
 
-	static void Execute (string line) {
+	/// <summary>
+	/// Runs one command line; a line it can't read prints what it expects.
+	/// </summary>
+	public static void Execute (string line) {
 		string[] words = line.Split (' ', StringSplitOptions.RemoveEmptyEntries);
 		if (words.Length == 0) {
 			return;
 		}
-		float[] numbers = words.Skip (1).Select (w => float.Parse (w, CultureInfo.InvariantCulture)).ToArray ();
+		float[] numbers = new float[words.Length - 1];
+		bool read = Enumerable.Range (1, numbers.Length).All (i => float.TryParse (words[i], NumberStyles.Float, CultureInfo.InvariantCulture, out numbers[i - 1]));
 		switch (words[0]) {
 		case "show":
 			Show ();
 			break;
 		case "tap":
-			Engine.Tap (new Vector2 (numbers[0], numbers[1]));
+			if (read && numbers.Length == 2) {
+				Engine.Tap (new Vector2 (numbers[0], numbers[1]));
+			} else {
+				Console.WriteLine ("tap takes a world point: tap X Y");
+			}
 			break;
 		case "wait":
-			Engine.Run (numbers[0]);
+			if (read && numbers.Length == 1) {
+				Engine.Run (numbers[0]);
+			} else {
+				Console.WriteLine ("wait takes seconds: wait S");
+			}
 			break;
 		case "back":
 			Engine.Press (KeyCode.Escape);
 			break;
 		default:
-			Call (words[0], numbers.Select (n => (object)(int)n).ToArray ());
+			Click (string.Join (" ", words));
 			break;
 		}
 	}
 
 	/// <summary>
-	/// Calls that public method on the scene's scripts, as a UI button's OnClick does, then runs a
-	/// frame.
+	/// Clicks a shown button whose OnClick runs that command, then runs a frame.
 	/// </summary>
-	static void Call (string name, object[] arguments) {
-		bool found = false;
-		foreach (MonoBehaviour script in UnityEngine.Object.FindObjectsOfType<MonoBehaviour> ()) {
-			MethodInfo method = script.GetType ().GetMethod (name, BindingFlags.Instance | BindingFlags.Public);
-			if (method != null && method.GetParameters ().Length == arguments.Length) {
-				method.Invoke (script, arguments);
-				found = true;
-			}
+	static void Click (string command) {
+		Scenes.OnClick click = Scenes.OnClicks.FirstOrDefault (c => c.command == command && c.Shown);
+		if (click != null) {
+			click.Click ();
+			Engine.Step ();
+		} else if (Scenes.OnClicks.Any (c => c.command == command)) {
+			Console.WriteLine ("No shown button does " + command);
+		} else {
+			Console.WriteLine ("Commands: show, tap X Y, wait S, back, or a shown button: " + ShownCommands ());
 		}
-		if (!found) {
-			Console.WriteLine ("No script in this scene has " + name + " taking " + arguments.Length + " number(s)");
-			return;
-		}
-		Engine.Step ();
+	}
+
+	static string ShownCommands () {
+		return string.Join (", ", Scenes.OnClicks.Where (c => c.Shown).Select (c => c.command).Distinct ());
 	}
 
 	static void Show () {
@@ -74,6 +84,7 @@ public static class Program {
 		foreach (Button button in UnityEngine.Object.FindObjectsOfType<Button> ()) {
 			Console.WriteLine ("  " + button.name + (button.interactable ? " (interactable)" : " (not interactable)"));
 		}
+		Console.WriteLine ("  buttons: " + ShownCommands ());
 		foreach (VehicleController vehicle in UnityEngine.Object.FindObjectsOfType<VehicleController> ()) {
 			Console.WriteLine ("  vehicle " + vehicle.name + " (sprite " + vehicle.GetComponent<SpriteRenderer> ().sprite.name + ") at " + (Vector2)vehicle.transform.position);
 		}

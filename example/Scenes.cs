@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -19,13 +20,43 @@ public static class Scenes {
 	const int busStop = 4;
 	const int navigatorLayer = 8;
 
+	/// <summary>
+	/// The loaded scene's buttons, as each one's OnClick is set in the scene.
+	/// </summary>
+	public static readonly List<OnClick> OnClicks = new List<OnClick> ();
+
+	/// <summary>
+	/// A button's OnClick: the object clicked, the script it calls, and the command (method and
+	/// number).
+	/// </summary>
+	public class OnClick {
+		public GameObject button;
+		public MonoBehaviour script;
+		public string command;
+
+		/// <summary>
+		/// As in Unity, only a shown button that is interactable, where it is a Button, is clicked.
+		/// </summary>
+		public bool Shown {
+			get {
+				Button state = button != null ? button.GetComponent<Button> () : null;
+				return button != null && button.activeInHierarchy && (state == null || state.interactable);
+			}
+		}
+
+		public void Click () {
+			string[] words = command.Split (' ');
+			script.GetType ().GetMethod (words[0]).Invoke (script, words.Skip (1).Select (w => (object)int.Parse (w)).ToArray ());
+		}
+	}
+
 	public static void Register () {
 		Physics2D.IgnoreLayerCollision (navigatorLayer, navigatorLayer);
-		Engine.Scenes["help"] = BuildHelp;
-		Engine.Scenes["levelMenu"] = BuildMenu;
+		Scene ("help", BuildHelp);
+		Scene ("levelMenu", BuildMenu);
 		for (int level = 1; level <= 5; level++) {
 			int number = level;
-			Engine.Scenes["Level" + level] = () => BuildLevel (number);
+			Scene ("Level" + level, () => BuildLevel (number));
 		}
 		AddVehicle ("bike1", 1.0f, 0.5f, 2.2f, false, false);
 		AddVehicle ("auto", 1.2f, 0.7f, 2.0f, false, false);
@@ -52,6 +83,22 @@ public static class Scenes {
 			image.AddComponent<DestroyAnimObject> ();
 			image.AddComponent<Animator> ().endEvent = "onAnimEnd";
 			Engine.AddPrefab ("images/" + popup, image);
+		}
+	}
+
+	static void Scene (string name, System.Action build) {
+		Engine.Scenes[name] = () => {
+			OnClicks.Clear ();
+			build ();
+		};
+	}
+
+	/// <summary>
+	/// Sets the OnClick of each named object of the scene to call that command on the script.
+	/// </summary>
+	static void Bind (MonoBehaviour script, Dictionary<string, string> commands) {
+		foreach (KeyValuePair<string, string> command in commands) {
+			OnClicks.Add (new OnClick { button = GameObject.Find (command.Key), script = script, command = command.Value });
 		}
 	}
 
@@ -83,6 +130,7 @@ public static class Scenes {
 		}
 		Label ("ButtonText");
 		Label ("HelpText");
+		Bind (controller, new Dictionary<string, string> { { "ButtonText", "onNextPress" } });
 	}
 
 	static void BuildMenu () {
@@ -107,11 +155,24 @@ public static class Scenes {
 		Make ("SoundButton", null, 0, 0).AddComponent<AudioSource> ();
 		menu.soundOn = Make ("soundOn", null, 0, 0);
 		menu.soundOff = Make ("soundOff", null, 0, 0);
-		Make ("ButtonL4", null, 0, 0).AddComponent<Button> ();
-		Make ("ButtonL5", null, 0, 0).AddComponent<Button> ();
+		for (int level = 1; level <= 5; level++) {
+			Make ("ButtonL" + level, null, 0, 0).AddComponent<Button> ();
+		}
 		Make ("LockImage4", null, 0, 0);
 		Make ("LockImage5", null, 0, 0);
 		Make ("AdButton", null, 0, 0).AddComponent<Button> ();
+		Make ("WebsiteButton", null, 0, 0);
+		Bind (menu, new Dictionary<string, string> {
+			{ "ButtonL1", "loadLevel 1" }, { "ButtonL2", "loadLevel 2" }, { "ButtonL3", "loadLevel 3" },
+			{ "ButtonL4", "loadLevel 4" }, { "ButtonL5", "loadLevel 5" },
+			{ "LockImage4", "lockImage4" }, { "LockImage5", "lockImage5" },
+			{ "ConfirmOKText", "startPurchase" }, { "ConfirmCancelText", "closeDialog" },
+			{ "MessageOKText", "closeMessagePanel" }, { "SheriffOKText", "closeSheriffPanel" },
+			{ "IAP1000Text", "buy1000Coins" }, { "IAP2000Text", "buy2000Coins" },
+			{ "IAPOKText", "startIAP" }, { "IAPCancelText", "closeIAPDialog" },
+			{ "AdButton", "launchAdFor20Coins" }, { "SoundButton", "toggleSound" },
+			{ "LeaderBoardText", "showLeaderboard" }, { "WebsiteButton", "launchWebsite" }
+		});
 	}
 
 	static void BuildLevel (int level) {
@@ -139,6 +200,11 @@ public static class Scenes {
 		GameObject delete = Make ("DeleteVehicle", pause, 0, 0);
 		delete.AddComponent<Button> ();
 		Label ("DeleteVehicleText", delete.transform);
+		Bind (scoring, new Dictionary<string, string> {
+			{ "PauseButton", "pauseGame" }, { "ResumeText", "resumeGame" }, { "ExitText", "exitLevel" },
+			{ "DeleteVehicle", "deleteNResumeGame" }, { "RestartText", "restartLevel " + level },
+			{ "ExitText1", "exitLevel" }, { "RefillButton", "refillNResume" }
+		});
 
 		BuildRoad ();
 	}

@@ -209,6 +209,21 @@ public class LevelTests : Fresh {
 	}
 
 	[Fact]
+	public void HiddenOrDisabledButtonsAndUnreadableLinesChangeNothing () {
+		Level (49);
+		foreach (string line in new[] { "refillNResume", "deleteNResumeGame", "clearOccupiedNavPoints", "tap 3", "wait x", "loadLevel 1" }) {
+			Program.Execute (line);
+		}
+		Assert.Equal ("20", TextOf ("TimeLeft"));
+		HoldTraffic (25);
+		Program.Execute ("refillNResume");
+		Assert.Equal (49, Coins ());
+		Assert.Equal (0, Time.timeScale);
+		Program.Execute ("exitLevel");
+		Assert.Equal ("levelMenu", Engine.SceneName);
+	}
+
+	[Fact]
 	public void PauseResumeAndPayToRemoveAVehicle () {
 		Scoring scoring = Level (30);
 		VehicleController vehicle = WaitFor (v => v.transform.position.x > -7);

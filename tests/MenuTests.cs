@@ -60,10 +60,24 @@ public class MenuTests : Fresh {
 	}
 
 	[Fact]
-	public void LoadLevelOpensLevelsOneToFiveOnly () {
-		for (int level = 1; level <= 5; level++) {
-			Menu ().loadLevel (level);
-			Engine.Step ();
+	public void ChoosingALevelOpensOnlyUnlockedLevelsAndOneToFiveAtAll () {
+		for (int level = 1; level <= 3; level++) {
+			Menu ();
+			Program.Execute ("loadLevel " + level);
+			Assert.Equal ("Level" + level, Engine.SceneName);
+		}
+		Menu ();
+		StoreInventory.GiveItem ("coin_currency_ID", 2000);
+		Program.Execute ("loadLevel 4");
+		Assert.Equal ("levelMenu", Engine.SceneName);
+		for (int level = 4; level <= 5; level++) {
+			Program.Execute ("lockImage" + level);
+			Program.Execute ("startPurchase");
+		}
+		Assert.Equal ("0", TextOf ("CoinsText"));
+		for (int level = 4; level <= 5; level++) {
+			Menu ();
+			Program.Execute ("loadLevel " + level);
 			Assert.Equal ("Level" + level, Engine.SceneName);
 		}
 		Menu ().loadLevel (9);
