@@ -11,13 +11,15 @@ public static class Scenes {
 
 	/// <summary>
 	/// The road of level1.json: two lanes east (route 0 above route 1) and one lane north, crossing
-	/// at x 3.5. Lane points are parallel, so the same index stands at the same x on both lanes.
+	/// at x 3.5. Lane points are parallel, so the same index stands at the same x on both lanes. The
+	/// bus stop is on route 0, with the pavement and its kerb above it.
 	/// </summary>
 	static readonly float[] eastX = { -7, -5, -3, -1, 1.4f, 3.5f, 5.5f, 7.5f };
 	static readonly float[] eastY = { -1, -2.5f };
 	static readonly float[] northY = { -6.5f, -4.5f, -2.5f, -1, 1, 3, 5, 7 };
 	const float northX = 3.5f;
-	const int busStop = 4;
+	const int busStop = 2;
+	const int crossing = 5;
 	const int navigatorLayer = 8;
 
 	/// <summary>
@@ -183,7 +185,10 @@ public static class Scenes {
 		scoring.soomlaLevel = level;
 		scoring.levelDataFileName = "level1";
 		Label ("TimeLeft").transform.position = new Vector3 (0, 4.2f, 0);
-		Make ("PauseButton", null, 7.5f, 4.2f);
+		ScreenRelativePosition pauseButton = Make ("PauseButton", null, 0, 0).AddComponent<ScreenRelativePosition> ();
+		pauseButton.screenEdge = ScreenRelativePosition.ScreenEdge.RIGHT;
+		pauseButton.xOffset = -0.8f;
+		pauseButton.yOffset = 4.2f;
 		Make ("Badge", null, 5, 4.2f);
 
 		Transform gameOver = Make ("Canvas1", null, 0, 0).transform;
@@ -216,7 +221,7 @@ public static class Scenes {
 				east[route, i] = Point ("Nav_East_" + route + "_" + i, eastX[i], eastY[route]);
 				east[route, i].directionIds[0] = i;
 				east[route, i].routes[0] = route;
-				east[route, i].isRouteChangeAllowed = i != busStop && i != busStop + 1;
+				east[route, i].isRouteChangeAllowed = i != crossing - 1 && i != crossing;
 			}
 		}
 		for (int route = 0; route < eastY.Length; route++) {
@@ -235,7 +240,7 @@ public static class Scenes {
 		NavPoint previous = null;
 		for (int i = 0; i < northY.Length; i++) {
 			int lane = System.Array.IndexOf (eastY, northY[i]);
-			NavPoint point = lane >= 0 ? east[lane, busStop + 1] : Point ("Nav_North_" + i, northX, northY[i]);
+			NavPoint point = lane >= 0 ? east[lane, crossing] : Point ("Nav_North_" + i, northX, northY[i]);
 			point.directionIds[1] = i;
 			point.routes[1] = 0;
 			if (previous != null) {
@@ -248,7 +253,10 @@ public static class Scenes {
 		Make ("SpawnNorth", null, northX, -9.5f, 90);
 		Exit ("ExitEast", 0, 9, -1.75f, 4, 4);
 		Exit ("ExitNorth", 1, northX, 8.5f, 3, 4);
-		Make ("PedestrianArea", null, -0.5f, 1);
+		Make ("PedestrianArea", null, -4, 1);
+		GameObject kerb = Make ("Boundary", null, -2.3f, -0.1f);
+		kerb.AddComponent<BoxCollider2D> ().size = new Vector2 (9.4f, 0.4f);
+		kerb.AddComponent<StopMovementOnCollide> ();
 	}
 
 	static NavPoint Point (string name, float x, float y) {

@@ -1055,7 +1055,7 @@ public class VehicleController : MonoBehaviour
     }
     public Vector2 getEmbarkingPosition()
     {
-        Vector2 trans = transform.TransformPoint(frontCollider.position);
+        Vector2 trans = frontCollider.localPosition;
         // The embarking point takes its sideways offset from halfWidth, which places it at the
         // vehicle's side.
         trans.y = halfWidth;

@@ -87,9 +87,10 @@ public class LevelTests : Fresh {
 	[Fact]
 	public void CarBlockedByAnotherWaitsThenBacksOffToTheOtherLane () {
 		Level ();
-		VehicleController blocker = WaitFor (v => v.direction == 0 && v.transform.position.x > -3 && ToNavPoint (v) > 0.9f);
+		VehicleController blocker = WaitFor (v => v.direction == 0 && !v.isPublicTransport && v.transform.position.x > -3 && ToNavPoint (v) > 0.9f
+			&& !Vehicles ().Any (bus => bus.isPublicTransport && bus.transform.position.x < v.transform.position.x));
 		Engine.Tap (blocker.transform.position);
-		VehicleController blocked = WaitFor (v => v.direction == 0 && v != blocker);
+		VehicleController blocked = WaitFor (v => v.direction == 0 && !v.isPublicTransport && v.transform.position.x < blocker.transform.position.x);
 		List<Vector2> trace = new List<Vector2> ();
 		bool changedLane = false;
 		for (int frame = 0; frame < 12 * 30; frame++) {
@@ -134,7 +135,7 @@ public class LevelTests : Fresh {
 	[Fact]
 	public void SteeringTakesOverPlacesFlagAndHandsBack () {
 		Level ();
-		VehicleController vehicle = WaitFor (v => v.direction == 0 && v.transform.position.x > -6);
+		VehicleController vehicle = WaitFor (v => v.direction == 0 && !v.isPublicTransport && v.transform.position.x > -6);
 		Engine.Tap (vehicle.transform.position);
 		Assert.True (Controlled (vehicle));
 		Assert.EndsWith ("_control", vehicle.GetComponent<SpriteRenderer> ().sprite.name);
@@ -180,6 +181,25 @@ public class LevelTests : Fresh {
 		Engine.Run (1.5f);
 		Assert.True (vehicle.transform.position.x < at.x - 1);
 		Assert.Equal (0, vehicle.transform.eulerAngles.z, 1);
+	}
+
+	[Fact]
+	public void SteeredCarThatTouchesTheKerbLosesItsFlagAndStopsThere () {
+		Level ();
+		VehicleController vehicle = WaitFor (v => v.direction == 0 && !v.isPublicTransport && v.route == 0 && v.transform.position.x > 1.2f);
+		Engine.Tap (vehicle.transform.position);
+		Vector2 flag = (Vector2)vehicle.transform.position + new Vector2 (2, 0.8f);
+		Engine.Tap (flag);
+		Engine.Run (1);
+		Assert.True (vehicle.GetComponent<Collider2D> ().bounds.Intersects (GameObject.Find ("Boundary").GetComponent<Collider2D> ().bounds));
+		Assert.False (IsActive ("marker(Clone)"));
+		Vector2 stopped = vehicle.transform.position;
+		Assert.True (Vector2.Distance (stopped, flag) > 1);
+		Engine.Run (1);
+		Assert.Equal (stopped, (Vector2)vehicle.transform.position);
+		Assert.True (Controlled (vehicle));
+		Engine.Tap (stopped);
+		Assert.False (Controlled (vehicle));
 	}
 
 	[Fact]
@@ -280,14 +300,24 @@ public class LevelTests : Fresh {
 	}
 
 	[Fact]
-	public void BusStopsForPedestriansWhoBoardForACoinEach () {
+	public void BusStopsAwayFromTheCentreAndPedestriansWalkToItAndBoardForACoinEach () {
 		Level ();
 		VehicleController bus = WaitFor (v => v.isWaitingForPublic (), 120);
 		Vector2 stop = bus.transform.position;
-		int coins = Coins (), timeLeft = int.Parse (TextOf ("TimeLeft"));
-		Engine.Run (4.5f);
+		Assert.True (stop.x <= -3);
+		int coins = Coins ();
+		Dictionary<PedestrianController, Vector2> walkers = new Dictionary<PedestrianController, Vector2> ();
+		for (int frame = 0; frame < 4.5f * 30; frame++) {
+			HoldTraffic (Engine.FrameTime, -1, bus);
+			foreach (PedestrianController walker in UnityEngine.Object.FindObjectsOfType<PedestrianController> ()) {
+				walkers[walker] = walker.transform.position;
+			}
+		}
+		List<Vector2> boarded = walkers.Where (w => w.Key == null).Select (w => w.Value).ToList ();
+		Assert.NotEmpty (boarded);
+		Assert.All (boarded, at => Assert.True (Vector2.Distance (at, stop) < 2));
+		Assert.Equal (coins + boarded.Count, Coins ());
 		Assert.Equal (stop, (Vector2)bus.transform.position);
-		Assert.True (Coins () > coins);
 		Engine.Run (1);
 		Assert.False (bus.isWaitingForPublic ());
 		Assert.True (bus.transform.position.x > stop.x);
