@@ -19,6 +19,7 @@ public abstract class Fresh {
 		Engine.QuitCalled = false;
 		AudioListener.volume = 1;
 		SoomlaStore.MarketPays = false;
+		GooglePlayGames.PlayGamesPlatform.RefusesSignIn = false;
 		UnityEngine.Random.InitState (7);
 	}
 

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
+using Soomla.Levelup;
 using Soomla.Store;
 using UnityEngine;
 using Xunit;
@@ -275,6 +278,36 @@ public class LevelTests : Fresh {
 
 		scoring.pauseGame ();
 		Assert.False (Find<UnityEngine.UI.Button> ("DeleteVehicle").interactable);
+	}
+
+	[Fact]
+	public void SignedInPlayerGetsEachCoinAchievementOnceAndScoresOnLeaving () {
+		LoadLevels menu = Menu ();
+		SoomlaStore.MarketPays = true;
+		menu.buy1000Coins ();
+		menu.startIAP ();
+		StoreInventory.GiveItem ("coin_currency_ID", 97);
+		StringWriter output = new StringWriter ();
+		TextWriter console = Console.Out;
+		Console.SetOut (output);
+		try {
+			menu.loadLevel (1);
+			Engine.Step ();
+			while (Coins () < 1130) {
+				Engine.Step ();
+			}
+			Engine.Run (3);
+			Find<Scoring> ("Score").exitLevel ();
+			Engine.Step ();
+		} finally {
+			Console.SetOut (console);
+		}
+		string reported = output.ToString ();
+		Assert.Single (Regex.Matches (reported, "Achievement ACHIEVEMENT_ID_50_COINS: 100"));
+		Assert.Single (Regex.Matches (reported, "Achievement ACHIEVEMENT_ID_100_COINS: 100"));
+		Assert.DoesNotContain ("ACHIEVEMENT_ID_500_COINS", reported);
+		Assert.Contains ("Score " + (Coins () - 1000) + " on LEADERBOARD_ID_COINS", reported);
+		Assert.Contains ("Score " + SoomlaLevelUp.GetLevel ("level1").GetSlowestDurationMillis () / 1000 + " on LEADERBOARD_ID_LEVEL_1", reported);
 	}
 
 	[Fact]

@@ -35,6 +35,7 @@ public class MenuTests : Fresh {
 
 	[Fact]
 	public void MenuStartShowsBalanceLabelsBestTimesLocksSoundAndSignIn () {
+		GooglePlayGames.PlayGamesPlatform.RefusesSignIn = true;
 		Menu ();
 		StoreInventory.GiveItem ("coin_currency_ID", 120);
 		Level played = SoomlaLevelUp.GetLevel ("level2");
@@ -118,14 +119,14 @@ public class MenuTests : Fresh {
 	}
 
 	[Fact]
-	public void BuyingCoinsAsksTheMarketWhichAnswersUnpaid () {
+	public void BuyingCoinsShowsTheMarketsPricesAndAsksTheMarketWhichAnswersUnpaid () {
 		LoadLevels menu = Menu ();
 		menu.buy2000Coins ();
-		Assert.Equal ("Buy 2000 coins for 1.99 $?", TextOf ("IAPConfirmationText"));
+		Assert.Equal ("Buy 2000 coins for $ 2?", TextOf ("IAPConfirmationText"));
 		menu.closeIAPDialog ();
 		Assert.False (IsActive ("IAPConfirmationPanel"));
 		menu.buy1000Coins ();
-		Assert.Equal ("Buy 1000 coins for 0.99 $?", TextOf ("IAPConfirmationText"));
+		Assert.Equal ("Buy 1000 coins for $ 1?", TextOf ("IAPConfirmationText"));
 		menu.startIAP ();
 		Assert.False (IsActive ("IAPConfirmationPanel"));
 		Assert.Equal (0, StoreInventory.GetItemBalance ("coin_currency_ID"));

@@ -1,6 +1,6 @@
 // Stand-in for the Soomla Store plug-in: a small working virtual economy. Balances are kept in
-// PlayerPrefs. The market (real-money billing) is a stand-in that answers unpaid unless a test
-// sets it to pay.
+// PlayerPrefs. The market (real-money billing) is a stand-in that tells its prices and answers
+// unpaid unless a test sets it to pay.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -90,7 +90,8 @@ namespace Soomla.Store {
 		public static bool MarketPays;
 
 		/// <summary>
-		/// Keeps the catalogue; the balances stay as they are.
+		/// Keeps the catalogue; the balances stay as they are. The market then answers as its refresh
+		/// does, with the items of the packs it sells, in the catalogue's order.
 		/// </summary>
 		public static void Initialize (IStoreAssets storeAssets) {
 			items.Clear ();
@@ -98,6 +99,8 @@ namespace Soomla.Store {
 			foreach (VirtualItem item in all) {
 				items[item.ItemId] = item;
 			}
+			StoreEvents.OnMarketItemsRefreshFinished (storeAssets.GetCurrencyPacks ().Select (pack => pack.PurchaseType).OfType<PurchaseWithMarket> ()
+				.Select (market => market.MarketItem).ToList ());
 		}
 	}
 
