@@ -40,6 +40,21 @@ public abstract class Fresh {
 		return ((Text)System.Array.Find (Resources.FindObjectsOfTypeAll (typeof (Text)), t => t.name == name)).text;
 	}
 
+	/// <summary>
+	/// What the action prints to the console.
+	/// </summary>
+	protected static string Printed (System.Action action) {
+		System.IO.StringWriter output = new System.IO.StringWriter ();
+		System.IO.TextWriter console = System.Console.Out;
+		System.Console.SetOut (output);
+		try {
+			action ();
+		} finally {
+			System.Console.SetOut (console);
+		}
+		return output.ToString ();
+	}
+
 	protected static bool IsActive (string name) { return GameObject.Find (name) != null; }
 
 	protected static LoadLevels Menu () {

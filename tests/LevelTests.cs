@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Soomla.Levelup;
@@ -287,10 +286,7 @@ public class LevelTests : Fresh {
 		menu.buy1000Coins ();
 		menu.startIAP ();
 		StoreInventory.GiveItem ("coin_currency_ID", 97);
-		StringWriter output = new StringWriter ();
-		TextWriter console = Console.Out;
-		Console.SetOut (output);
-		try {
+		string reported = Printed (() => {
 			menu.loadLevel (1);
 			Engine.Step ();
 			while (Coins () < 1130) {
@@ -299,10 +295,7 @@ public class LevelTests : Fresh {
 			Engine.Run (3);
 			Find<Scoring> ("Score").exitLevel ();
 			Engine.Step ();
-		} finally {
-			Console.SetOut (console);
-		}
-		string reported = output.ToString ();
+		});
 		Assert.Single (Regex.Matches (reported, "Achievement ACHIEVEMENT_ID_50_COINS: 100"));
 		Assert.Single (Regex.Matches (reported, "Achievement ACHIEVEMENT_ID_100_COINS: 100"));
 		Assert.DoesNotContain ("ACHIEVEMENT_ID_500_COINS", reported);

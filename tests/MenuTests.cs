@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using Soomla.Levelup;
 using Soomla.Store;
 using UnityEngine;
@@ -168,16 +166,11 @@ public class MenuTests : Fresh {
 	[Fact]
 	public void LeaderboardWebsiteAndBackKey () {
 		LoadLevels menu = Menu ();
-		StringWriter output = new StringWriter ();
-		TextWriter console = Console.Out;
-		Console.SetOut (output);
-		try {
+		string printed = Printed (() => {
 			menu.showLeaderboard ();
 			menu.launchWebsite ();
-		} finally {
-			Console.SetOut (console);
-		}
-		Assert.Contains ("OpenURL http://studio.example/traffic-game", output.ToString ());
+		});
+		Assert.Contains ("OpenURL http://studio.example/traffic-game", printed);
 		Assert.False (Engine.QuitCalled);
 		Engine.Press (KeyCode.Escape);
 		Assert.True (Engine.QuitCalled);
