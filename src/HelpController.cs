@@ -63,7 +63,7 @@ public class HelpController : MonoBehaviour {
 	public void onNextPress(){
 
 		//sets curent object to inactive
-		if (helpId != 0) {
+		if (helpObjects [helpId] != null) {
 			helpObjects [helpId].SetActive (false);
 		}
 

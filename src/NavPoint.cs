@@ -48,10 +48,15 @@ public class NavPoint : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Any collider leaving clears both flags, even if it is not a vehicle.
+	/// Any collider leaving clears both flags, even if it is not a vehicle, once no vehicle is left
+	/// on the point.
 	/// </summary>
 	void OnTriggerExit2D(Collider2D collider) {
-		
+		foreach (Collider2D other in Physics2D.OverlapCircleAll (colliderBounds.center, colliderBounds.extents.x)) {
+			if (other.GetComponent (typeof (VehicleController)) != null) {
+				return;
+			}
+		}
 		bIsOccupied = false;
 		bIsPlanned = false;
 	}

@@ -15,7 +15,7 @@ public class PauseImage : MonoBehaviour {
 	
 	}
 	
-	void onMouseDown () {
+	void OnMouseDown () {
 		print ("paused ");
 	}
 }

@@ -53,6 +53,7 @@ public class Scoring : MonoBehaviour {
     GameObject[] pedestrianAreas = new GameObject[2];
     UpdateScoreDestroy[] scorer = new UpdateScoreDestroy[6];
     float instantiateThres = 1.5f, instantiateThresPed = 3.0f;
+    bool isThresReduced = false;
     SmartLocalization.LanguageManager languageManager = null;
     Hashtable publicVehicles = new Hashtable();
     bool isSocialActive = false, is50Earned = false, is100Earned = false, is500Earned = false;
@@ -325,11 +326,10 @@ public class Scoring : MonoBehaviour {
             }
         }
 
-        // This runs every frame, so once play passes 60 seconds the spawn interval is divided by
-        // 1.5 on each frame and shrinks toward zero, which makes spawning limited only by the
-        // vehicle cap of 8 and free start points.
-        if (currentLevel != null && currentLevel.GetPlayDurationMillis()/1000 > 60) {
+        // Once play passes 60 seconds the spawn interval is divided by 1.5, a single time.
+        if (!isThresReduced && currentLevel != null && currentLevel.GetPlayDurationMillis()/1000 > 60) {
             instantiateThres /= 1.5f;
+            isThresReduced = true;
         }
 
         // A vehicle is spawned only after instantiateThres seconds since the last successful spawn
@@ -404,6 +404,9 @@ public class Scoring : MonoBehaviour {
                     currentGameVehicles++;
                 }
                 else {
+                    if (emergencyOrVipVehicles.Contains(randVehicle)) {
+                        emergencyOrVipVehicleCount--;
+                    }
                     Destroy(vehicle);
                 }
             }
@@ -444,6 +447,9 @@ public class Scoring : MonoBehaviour {
                         currentGameVehicles++;
                     }
                     else {
+                        if (emergencyOrVipVehicles.Contains(randVehicle)) {
+                            emergencyOrVipVehicleCount--;
+                        }
                         Destroy(vehicle);
                     }
                 }
@@ -697,8 +703,9 @@ public class Scoring : MonoBehaviour {
         return isGameOver || isGamePaused;
     }
 
-    void onApplicationPause() {
-        pauseGame();
+    void OnApplicationPause(bool pauseStatus) {
+        if (pauseStatus)
+            pauseGame();
     }
 
     public void pauseGame() {

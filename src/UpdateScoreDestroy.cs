@@ -31,6 +31,7 @@ public class UpdateScoreDestroy : MonoBehaviour {
 			// Destroy is deferred to the end of the frame, so the component reads below still
 			// work.
 			Destroy (other.gameObject);
+			vehicles.Remove (other.gameObject);
 
 
 

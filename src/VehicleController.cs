@@ -325,6 +325,7 @@ public class VehicleController : MonoBehaviour
                 {
                     Destroy(marker);
                 }
+                markerQueue.Clear();
             }
             controlTimeStamp = float.MaxValue;
             transform.GetChild(1).gameObject.SetActive(false);
@@ -399,6 +400,7 @@ public class VehicleController : MonoBehaviour
                             {
                                 Destroy(marker);
                             }
+                            markerQueue.Clear();
                         }
                         setIsMoving(false);
                     }
@@ -467,6 +469,7 @@ public class VehicleController : MonoBehaviour
                     {
                         Destroy(marker);
                     }
+                    markerQueue.Clear();
                 }
                 spriteRenderer.sprite = controlSprite;
                 transform.GetChild(1).gameObject.SetActive(true);
@@ -528,6 +531,7 @@ public class VehicleController : MonoBehaviour
                         {
                             Destroy(marker);
                         }
+                        markerQueue.Clear();
                     }
                     controlTimeStamp = float.MaxValue;
                     transform.GetChild(1).gameObject.SetActive(false);
@@ -614,6 +618,11 @@ public class VehicleController : MonoBehaviour
             nextNavPoint.setIsOccupied(false);
         }
         foreach (NavPoint point in currentNavs)
+        {
+            point.setIsPlanned(false);
+            point.setIsOccupied(false);
+        }
+        foreach (NavPoint point in otherNavs)
         {
             point.setIsPlanned(false);
             point.setIsOccupied(false);
@@ -756,7 +765,7 @@ public class VehicleController : MonoBehaviour
         {
             currentNavs.Add(otherNavs[0]);
             this.currentNavPoint = (NavPoint)otherNavs[0];
-            route = point.routes[direction];
+            route = this.currentNavPoint.routes[direction];
             otherNavs.Clear();
         }
         if (otherNavs.Contains(point))
@@ -881,38 +890,37 @@ public class VehicleController : MonoBehaviour
         bool forwardMovement = isForwardMovement(moveTow);
         if (forwardMovement)
         {
-            // The local offsets are multiplied by localScale.x before TransformPoint.
-            Vector2 localFrontCircleTow = transform.TransformPoint(localFrontCircle * transform.localScale.x);
+            Vector2 localFrontCircleTow = transform.TransformPoint(localFrontCircle);
             Vector2 dirToTow = mainMoveTow - localFrontCircleTow;
             float distanceToTow = Vector2.Distance(localFrontCircleTow, moveTow);
             RaycastHit2D[] collider = Physics2D.RaycastAll(localFrontCircleTow, dirToTow, distanceToTow);
             isCollding = checkRayCollider(collider);
             if (!isCollding)
             {
-                collider = Physics2D.RaycastAll(transform.TransformPoint(localLeftFront * transform.localScale.x), dirToTow, distanceToTow);
+                collider = Physics2D.RaycastAll(transform.TransformPoint(localLeftFront), dirToTow, distanceToTow);
                 isCollding = checkRayCollider(collider);
             }
             if (!isCollding)
             {
-                collider = Physics2D.RaycastAll(transform.TransformPoint(localRightFront * transform.localScale.x), dirToTow, distanceToTow);
+                collider = Physics2D.RaycastAll(transform.TransformPoint(localRightFront), dirToTow, distanceToTow);
                 isCollding = checkRayCollider(collider);
             }
         }
         else
         {
-            Vector2 localRearCircleTow = transform.TransformPoint(localRearCircle * transform.localScale.x);
+            Vector2 localRearCircleTow = transform.TransformPoint(localRearCircle);
             Vector2 dirToTow = mainMoveTow - localRearCircleTow;
             float distanceToTow = Vector2.Distance(localRearCircleTow, moveTow);
             RaycastHit2D[] collider = Physics2D.RaycastAll(localRearCircleTow, dirToTow, distanceToTow);
             isCollding = checkRayCollider(collider);
             if (!isCollding)
             {
-                collider = Physics2D.RaycastAll(transform.TransformPoint(localLeftRear * transform.localScale.x), dirToTow, distanceToTow);
+                collider = Physics2D.RaycastAll(transform.TransformPoint(localLeftRear), dirToTow, distanceToTow);
                 isCollding = checkRayCollider(collider);
             }
             if (!isCollding)
             {
-                collider = Physics2D.RaycastAll(transform.TransformPoint(localRightRear * transform.localScale.x), dirToTow, distanceToTow);
+                collider = Physics2D.RaycastAll(transform.TransformPoint(localRightRear), dirToTow, distanceToTow);
                 isCollding = checkRayCollider(collider);
             }
         }
@@ -1011,8 +1019,8 @@ public class VehicleController : MonoBehaviour
 
     private RaycastHit2D[] getCollidersForVectors(Vector2 first, Vector2 second)
     {
-        Vector2 firstRay = transform.TransformPoint(first * transform.localScale.x);
-        Vector2 secondRay = transform.TransformPoint(second * transform.localScale.x);
+        Vector2 firstRay = transform.TransformPoint(first);
+        Vector2 secondRay = transform.TransformPoint(second);
         RaycastHit2D[] hits = Physics2D.RaycastAll(firstRay, secondRay - firstRay, Vector2.Distance(secondRay, firstRay));
         return hits;
     }

@@ -64,7 +64,33 @@ public class FirstTests : Fresh {
 		point.setIsPlanned (true);
 		other.transform.position = new Vector3 (-5, 0, 0);
 		Engine.Step ();
+		Assert.True (point.isOccupied ());
+		Assert.True (point.isPlanned ());
+
+		vehicle.transform.position = new Vector3 (5, 0, 0);
+		Engine.Step ();
 		Assert.False (point.isOccupied ());
 		Assert.False (point.isPlanned ());
+	}
+
+	[Fact]
+	public void VehicleLeavingItsLastPointTakesTheRouteOfThePointKeptAside () {
+		VehicleController vehicle = null;
+		Load ("lanes", () => {
+			foreach (int route in new[] { 0, 1 }) {
+				GameObject nav = new GameObject ("Nav" + route);
+				nav.transform.position = new Vector3 (0, -route, 0);
+				nav.AddComponent<CircleCollider2D> ().isTrigger = true;
+				nav.AddComponent<NavPoint> ().routes[0] = route;
+			}
+			vehicle = ((GameObject)Object.Instantiate (Resources.Load<GameObject> ("vehicles/sedan"), new Vector3 (-5, 0, 0), Quaternion.identity)).GetComponent<VehicleController> ();
+			vehicle.enabled = false;
+		});
+		Vector3 front = vehicle.transform.FindChild ("Navigator").localPosition;
+		foreach (float y in new[] { 0, -0.5f, -1.2f }) {
+			vehicle.transform.position = new Vector3 (0, y, 0) - front;
+			Engine.Step ();
+		}
+		Assert.Equal (1, vehicle.route);
 	}
 }

@@ -135,6 +135,26 @@ public class LevelTests : Fresh {
 	}
 
 	[Fact]
+	public void AfterAMinuteOfPlayVehiclesSpawnFasterButNotAtEveryFrame () {
+		Scoring scoring = Level (200);
+		Level played = SoomlaLevelUp.GetLevel ("level1");
+		HashSet<string> seen = new HashSet<string> ();
+		List<float> spawns = new List<float> ();
+		while (played.GetPlayDurationMillis () < 90000) {
+			if (Time.timeScale == 0) {
+				scoring.refillNResume ();
+			}
+			Engine.Step ();
+			foreach (VehicleController vehicle in Vehicles ().Where (v => seen.Add (v.name))) {
+				spawns.Add (played.GetPlayDurationMillis () / 1000f);
+			}
+		}
+		List<float> gaps = spawns.Skip (1).Select ((at, i) => at - spawns[i]).Where ((gap, i) => spawns[i] > 61).ToList ();
+		Assert.Contains (gaps, gap => gap < 2.4f);
+		Assert.All (gaps, gap => Assert.True (gap > 1.6f));
+	}
+
+	[Fact]
 	public void SteeringTakesOverPlacesFlagAndHandsBack () {
 		Level ();
 		VehicleController vehicle = WaitFor (v => v.direction == 0 && !v.isPublicTransport && v.transform.position.x > -6);
@@ -191,6 +211,10 @@ public class LevelTests : Fresh {
 		VehicleController vehicle = WaitFor (v => v.direction == 0 && !v.isPublicTransport && v.route == 0 && v.transform.position.x > 1.2f);
 		Engine.Tap (vehicle.transform.position);
 		Vector2 flag = (Vector2)vehicle.transform.position + new Vector2 (2, 0.8f);
+		Engine.Tap (flag);
+		Engine.Tap (vehicle.transform.position);
+		Assert.False (IsActive ("marker(Clone)"));
+		Engine.Tap (vehicle.transform.position);
 		Engine.Tap (flag);
 		Engine.Run (1);
 		Assert.True (vehicle.GetComponent<Collider2D> ().bounds.Intersects (GameObject.Find ("Boundary").GetComponent<Collider2D> ().bounds));

@@ -16,7 +16,7 @@ public class MenuTests : Fresh {
 		for (int shown = 2; shown <= 8; shown++) {
 			help.onNextPress ();
 			Assert.True (IsActive ("Help" + shown));
-			Assert.Equal (shown == 2, IsActive ("Help" + (shown - 1)));
+			Assert.False (IsActive ("Help" + (shown - 1)));
 		}
 		Assert.Equal ("Done", TextOf ("ButtonText"));
 		Assert.Equal ("Keep the traffic moving before the time runs out!", TextOf ("HelpText"));
