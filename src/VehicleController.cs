@@ -25,7 +25,7 @@ public class VehicleController : MonoBehaviour
     public float minDistance;
     private float currentMinDistance;
     private float targetAngle;
-    private GUIText guiTexxt;
+    private GUIText scoreText;
     private Scoring scoring;
     private Camera mainCamera;
     private Vector3 lastPosition;
@@ -72,7 +72,7 @@ public class VehicleController : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        guiTexxt = GameObject.Find("Score").GetComponent<GUIText>();
+        scoreText = GameObject.Find("Score").GetComponent<GUIText>();
         scoring = (Scoring)GameObject.Find("Score").GetComponent(typeof(Scoring));
         mainCamera = GameObject.Find("Camera").GetComponent<Camera>();
         lastPosition = transform.position;
@@ -110,7 +110,7 @@ public class VehicleController : MonoBehaviour
         if (isSelfDriven && !isMoving && (moveToQueue.Count == 0))
         {
             int navIdt = navId;
-            bool flag = false;
+            bool gotMove = false;
             // This loop runs at most once. It exists so that a "break" can leave the decision
             // steps early.
             while (true)
@@ -142,7 +142,7 @@ public class VehicleController : MonoBehaviour
                     if (canMove && (nextToGo != null))
                     {
                         tryToMove(nextToGo.transform.position);
-                        flag = true;
+                        gotMove = true;
                         break;
                     }
                 }
@@ -195,20 +195,20 @@ public class VehicleController : MonoBehaviour
                     next.setIsPlanned(true);
                     nextNavPoint = next;
                     Vector3 nextPos = next.transform.position;
-                    flag = tryToMove(nextPos) && (!willVehicleCollide(nextPos));
-                    if (!flag)
+                    gotMove = tryToMove(nextPos) && (!willVehicleCollide(nextPos));
+                    if (!gotMove)
                     {
                         next.setIsPlanned(false);
                     }
                     else
                     {
-                        flag = true;
+                        gotMove = true;
                         break;
                     }
                 }
                 // After more than 4 s of waiting, the car looks backwards along its route for a
                 // free point to step back to, so it can change lanes from there.
-                if ((!flag) && (waitingFor() > 4.0f))
+                if ((!gotMove) && (waitingFor() > 4.0f))
                 {
                     for (int tempID = 1; (navId - tempID) > -1; tempID++)
                     {
@@ -232,8 +232,8 @@ public class VehicleController : MonoBehaviour
                                 prev.setIsPlanned(true);
                                 nextNavPoint = prev;
                                 Vector3 prevPos = prev.transform.position;
-                                flag = tryToMove(prevPos);
-                                if (!flag)
+                                gotMove = tryToMove(prevPos);
+                                if (!gotMove)
                                 {
                                     prev.setIsPlanned(false);
                                 }
@@ -273,11 +273,11 @@ public class VehicleController : MonoBehaviour
 
             // The first failed decision starts the wait clock. Later failures are measured against
             // it.
-            if ((!flag) && (waitTimeStamp == float.MaxValue))
+            if ((!gotMove) && (waitTimeStamp == float.MaxValue))
             {
                 waitTimeStamp = Time.time;
             }
-            else if ((!flag) && (waitingFor() > 8.0f))
+            else if ((!gotMove) && (waitingFor() > 8.0f))
             {
                 // Post-increment: the counts 0 and 1 attempt a back-off, and from the third stuck
                 // period on, child 2 is shown instead.
@@ -298,8 +298,8 @@ public class VehicleController : MonoBehaviour
                         // tryToMove's 45° cone more easily.
                         nextPos.y = nextPos.y / 3;
                         Vector3 nextPosition = transform.TransformPoint(nextPos);
-                        flag = tryToMove(nextPosition);
-                        if (!flag)
+                        gotMove = tryToMove(nextPosition);
+                        if (!gotMove)
                         {
                             nextNavPoint.setIsPlanned(false);
                         }
@@ -352,7 +352,7 @@ public class VehicleController : MonoBehaviour
                 }
                 else
                 {
-                    colliding = willVehicleCollide1(moveToward);
+                    colliding = willVehicleCollideOnPath(moveToward);
                 }
                 if (!colliding)
                 {
@@ -820,7 +820,7 @@ public class VehicleController : MonoBehaviour
     /// </summary>
     public bool tryToMove(Vector3 moveToward)
     {
-        bool t = false;
+        bool isAccepted = false;
         if (Vector3.Distance(moveToward, transform.position) < getMinDistance())
         {
             return false;
@@ -840,11 +840,11 @@ public class VehicleController : MonoBehaviour
             // between 45° and 135° on either side are rejected.
             if ((diff < 45.0f) || ((diff > 135.0f) && (diff < 225.0f)) || (diff > 315.0f))
             {
-                t = true;
+                isAccepted = true;
             }
             else
             {
-                t = false;
+                isAccepted = false;
             }
             // A target behind is driven to in reverse. Adding 180 keeps the car facing its current
             // way. For example, heading 0 and a target at 180 give a target angle of 360.
@@ -852,11 +852,11 @@ public class VehicleController : MonoBehaviour
             {
                 ang += 180.0f;
             }
-            if (t)
+            if (isAccepted)
             {
                 moveTo(moveToward, ang, null);
             }
-            return t;
+            return isAccepted;
         }
     }
 
@@ -880,51 +880,51 @@ public class VehicleController : MonoBehaviour
     /// Casts rays from the front (or rear) centre and both corners toward the target. Any hit on a
     /// collider not named like this vehicle blocks the move.
     /// </summary>
-    public bool willVehicleCollide1(Vector3 moveTow)
+    public bool willVehicleCollideOnPath(Vector3 moveTow)
     {
         Vector3 thisPos = transform.position;
         float distanceTows = Vector3.Distance(thisPos, moveTow);
-        bool isCollding = false;
+        bool isColliding = false;
         Vector2 mainMoveTow = new Vector2(moveTow.x, moveTow.y);
         Vector2 main = new Vector2(thisPos.x, thisPos.y);
         bool forwardMovement = isForwardMovement(moveTow);
         if (forwardMovement)
         {
-            Vector2 localFrontCircleTow = transform.TransformPoint(localFrontCircle);
-            Vector2 dirToTow = mainMoveTow - localFrontCircleTow;
-            float distanceToTow = Vector2.Distance(localFrontCircleTow, moveTow);
-            RaycastHit2D[] collider = Physics2D.RaycastAll(localFrontCircleTow, dirToTow, distanceToTow);
-            isCollding = checkRayCollider(collider);
-            if (!isCollding)
+            Vector2 frontCirclePos = transform.TransformPoint(localFrontCircle);
+            Vector2 dirToTow = mainMoveTow - frontCirclePos;
+            float distanceToTow = Vector2.Distance(frontCirclePos, moveTow);
+            RaycastHit2D[] collider = Physics2D.RaycastAll(frontCirclePos, dirToTow, distanceToTow);
+            isColliding = checkRayCollider(collider);
+            if (!isColliding)
             {
                 collider = Physics2D.RaycastAll(transform.TransformPoint(localLeftFront), dirToTow, distanceToTow);
-                isCollding = checkRayCollider(collider);
+                isColliding = checkRayCollider(collider);
             }
-            if (!isCollding)
+            if (!isColliding)
             {
                 collider = Physics2D.RaycastAll(transform.TransformPoint(localRightFront), dirToTow, distanceToTow);
-                isCollding = checkRayCollider(collider);
+                isColliding = checkRayCollider(collider);
             }
         }
         else
         {
-            Vector2 localRearCircleTow = transform.TransformPoint(localRearCircle);
-            Vector2 dirToTow = mainMoveTow - localRearCircleTow;
-            float distanceToTow = Vector2.Distance(localRearCircleTow, moveTow);
-            RaycastHit2D[] collider = Physics2D.RaycastAll(localRearCircleTow, dirToTow, distanceToTow);
-            isCollding = checkRayCollider(collider);
-            if (!isCollding)
+            Vector2 rearCirclePos = transform.TransformPoint(localRearCircle);
+            Vector2 dirToTow = mainMoveTow - rearCirclePos;
+            float distanceToTow = Vector2.Distance(rearCirclePos, moveTow);
+            RaycastHit2D[] collider = Physics2D.RaycastAll(rearCirclePos, dirToTow, distanceToTow);
+            isColliding = checkRayCollider(collider);
+            if (!isColliding)
             {
                 collider = Physics2D.RaycastAll(transform.TransformPoint(localLeftRear), dirToTow, distanceToTow);
-                isCollding = checkRayCollider(collider);
+                isColliding = checkRayCollider(collider);
             }
-            if (!isCollding)
+            if (!isColliding)
             {
                 collider = Physics2D.RaycastAll(transform.TransformPoint(localRightRear), dirToTow, distanceToTow);
-                isCollding = checkRayCollider(collider);
+                isColliding = checkRayCollider(collider);
             }
         }
-        return isCollding;
+        return isColliding;
     }
 
     private bool isForwardMovement(Vector3 moveToward)
@@ -963,7 +963,7 @@ public class VehicleController : MonoBehaviour
 
     public bool willVehicleCollide(Vector3 moveToward)
     {
-        bool isCollding = false;
+        bool isColliding = false;
         bool forwardMovement = true;
         forwardMovement = isForwardMovement(moveToward);
         Collider2D[] colliders;
@@ -972,49 +972,49 @@ public class VehicleController : MonoBehaviour
             // The circle radius is 10% wider than half the car width. For example, halfWidth 0.5
             // at scale 1 gives 0.55.
             colliders = Physics2D.OverlapCircleAll(transform.TransformPoint(localFrontCircle), halfWidth * transform.localScale.x * 1.1f);
-            isCollding = checkCollider(colliders);
+            isColliding = checkCollider(colliders);
         }
         else
         {
             colliders = Physics2D.OverlapCircleAll(transform.TransformPoint(localRearCircle), halfWidth * transform.localScale.x * 1.1f);
-            isCollding = checkCollider(colliders);
+            isColliding = checkCollider(colliders);
         }
 
 
-        if (isCollding)
+        if (isColliding)
         {
-            return isCollding;
+            return isColliding;
         }
         else
         {
             // Side rays along the car's flanks are cast only when the target is more than 4° off
             // the current heading.
-            float getAngleDiff1 = getAngleDiff(moveToward);
-            if (getAngleDiff1 > 4.0f)
+            float angleDiff = getAngleDiff(moveToward);
+            if (angleDiff > 4.0f)
             {
                 RaycastHit2D[] raycastHits = getCollidersForVectors(localLeftCenter, localLeftFront);
-                isCollding = checkRayCollider(raycastHits);
-                if (isCollding)
+                isColliding = checkRayCollider(raycastHits);
+                if (isColliding)
                 {
-                    return isCollding;
+                    return isColliding;
                 }
                 raycastHits = getCollidersForVectors(localRightCenter, localRightFront);
-                isCollding = checkRayCollider(raycastHits);
-                if (isCollding)
+                isColliding = checkRayCollider(raycastHits);
+                if (isColliding)
                 {
-                    return isCollding;
+                    return isColliding;
                 }
                 raycastHits = getCollidersForVectors(localLeftRear, localLeftCenter);
-                isCollding = checkRayCollider(raycastHits);
-                if (isCollding)
+                isColliding = checkRayCollider(raycastHits);
+                if (isColliding)
                 {
-                    return isCollding;
+                    return isColliding;
                 }
                 raycastHits = getCollidersForVectors(localRightRear, localRightCenter);
-                isCollding = checkRayCollider(raycastHits);
+                isColliding = checkRayCollider(raycastHits);
             }
         }
-        return isCollding;
+        return isColliding;
     }
 
     private RaycastHit2D[] getCollidersForVectors(Vector2 first, Vector2 second)
