@@ -79,7 +79,6 @@ public class VehicleController : MonoBehaviour
         lastAngle = transform.eulerAngles.z;
         moveToward = transform.position;
         currentMinDistance = minDistance;
-        UnityEngine.Object[] actors = Resources.FindObjectsOfTypeAll(typeof(Sprite));
         spriteRenderer = (SpriteRenderer)gameObject.GetComponent(typeof(SpriteRenderer));
 
         frontCollider = transform.FindChild("Navigator");
@@ -109,7 +108,6 @@ public class VehicleController : MonoBehaviour
         // car has stopped.
         if (isSelfDriven && !isMoving && (moveToQueue.Count == 0))
         {
-            int navIdt = navId;
             bool gotMove = false;
             // This loop runs at most once. It exists so that a "break" can leave the decision
             // steps early.
@@ -150,7 +148,7 @@ public class VehicleController : MonoBehaviour
                 NavPoint next = cnp.next[direction];
                 // Skips the points the car's own collider still overlaps, so the target is the
                 // first point fully ahead of the car.
-                for (int iTempID = navIdt + 1; next != null; next = next.next[direction])
+                for (; next != null; next = next.next[direction])
                 {
                     if (!transform.GetComponent<Collider2D>().bounds.Intersects(next.GetComponent<Collider2D>().bounds))
                     {
@@ -177,7 +175,6 @@ public class VehicleController : MonoBehaviour
                             lowerOrHigher.setIsPlanned(true);
                             nextNavPoint = lowerOrHigher;
                             Vector3 otherPoint = lowerOrHigher.transform.position;
-                            float otherDistance = Vector3.Distance(this.transform.position, otherPoint);
                             if (tryToMove(otherPoint) && (!willVehicleCollide(otherPoint)))
                             {
                                 break;
@@ -288,8 +285,7 @@ public class VehicleController : MonoBehaviour
                 }
                 else
                 {
-                    bool gotToMoveReverse = false;
-                    gotToMoveReverse = tryToMove(transform.TransformPoint(localReversePos));
+                    bool gotToMoveReverse = tryToMove(transform.TransformPoint(localReversePos));
                     if ((gotToMoveReverse) && (nextNavPoint != null))
                     {
                         Vector3 nextPos = transform.InverseTransformPoint(nextNavPoint.transform.position);
@@ -356,11 +352,10 @@ public class VehicleController : MonoBehaviour
                 }
                 if (!colliding)
                 {
-                    float moveStep = moveSpeed;
                     // Lerp with moveSpeed * deltaTime covers a fixed fraction of the remaining
                     // gap, so the car slows as it nears the target. For example, 1.0 * 0.016
                     // covers 1.6% per frame.
-                    transform.position = Vector3.Lerp(currentPos, moveToward, moveStep * Time.deltaTime);
+                    transform.position = Vector3.Lerp(currentPos, moveToward, moveSpeed * Time.deltaTime);
                     // The car turns only when its heading is within 45° of the target angle. The >
                     // 315 test covers the wrap at 0/360.
                     if ((Mathf.Abs(transform.eulerAngles.z - targetAngle) < 45.0f) || (Mathf.Abs(transform.eulerAngles.z - targetAngle) > 315.0f))
@@ -882,11 +877,8 @@ public class VehicleController : MonoBehaviour
     /// </summary>
     public bool willVehicleCollideOnPath(Vector3 moveTow)
     {
-        Vector3 thisPos = transform.position;
-        float distanceTows = Vector3.Distance(thisPos, moveTow);
         bool isColliding = false;
         Vector2 mainMoveTow = new Vector2(moveTow.x, moveTow.y);
-        Vector2 main = new Vector2(thisPos.x, thisPos.y);
         bool forwardMovement = isForwardMovement(moveTow);
         if (forwardMovement)
         {
@@ -949,8 +941,7 @@ public class VehicleController : MonoBehaviour
         Vector3 tempToward = moveToward - transform.position;
         tempToward.z = 0.0f;
         tempToward.Normalize();
-        float ang = Mathf.Atan2(tempToward.y, tempToward.x) * Mathf.Rad2Deg;
-        float toward = ang;
+        float toward = Mathf.Atan2(tempToward.y, tempToward.x) * Mathf.Rad2Deg;
         if (toward < 0.0f)
         {
             toward += 360.0f;
@@ -964,8 +955,7 @@ public class VehicleController : MonoBehaviour
     public bool willVehicleCollide(Vector3 moveToward)
     {
         bool isColliding = false;
-        bool forwardMovement = true;
-        forwardMovement = isForwardMovement(moveToward);
+        bool forwardMovement = isForwardMovement(moveToward);
         Collider2D[] colliders;
         if (forwardMovement)
         {
@@ -1021,8 +1011,7 @@ public class VehicleController : MonoBehaviour
     {
         Vector2 firstRay = transform.TransformPoint(first);
         Vector2 secondRay = transform.TransformPoint(second);
-        RaycastHit2D[] hits = Physics2D.RaycastAll(firstRay, secondRay - firstRay, Vector2.Distance(secondRay, firstRay));
-        return hits;
+        return Physics2D.RaycastAll(firstRay, secondRay - firstRay, Vector2.Distance(secondRay, firstRay));
     }
 
     /// <summary>
