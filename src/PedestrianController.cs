@@ -50,18 +50,18 @@ public class PedestrianController : MonoBehaviour
 		}
 
 		if (isEmbarking) {
-			Vector3 arribalPosition = controller.getEmbarkingPosition ();
+			Vector3 arrivalPosition = controller.getEmbarkingPosition ();
 			Vector3 currentPosition = transform.position;
 
 			if (logFlag) {
-				print (this.gameObject.name + " move to " + arribalPosition);
+				print (this.gameObject.name + " move to " + arrivalPosition);
 			}
 
-			Vector3 a = arribalPosition - currentPosition;
-			a.z = 0;
-			a.Normalize ();
-			float targetAngle = (Mathf.Atan2 (a.y, a.x) * Mathf.Rad2Deg);
-			float dist = Vector3.Distance (currentPosition, arribalPosition);
+			Vector3 toArrival = arrivalPosition - currentPosition;
+			toArrival.z = 0;
+			toArrival.Normalize ();
+			float targetAngle = (Mathf.Atan2 (toArrival.y, toArrival.x) * Mathf.Rad2Deg);
+			float dist = Vector3.Distance (currentPosition, arrivalPosition);
 
 			if(logFlag)
 				print (this.gameObject.name + " dist " + dist +" mindistance " + minDistance + " ta " + targetAngle);
@@ -69,11 +69,11 @@ public class PedestrianController : MonoBehaviour
 			// Stops within minDistance of the vehicle's edge rather than its centre, so a wider
 			// vehicle is boarded from farther away.
 			if (dist  - controller.getHalfWidth() > minDistance) {
-				bool willCollide = willVehicleCollide(currentPosition, arribalPosition, dist); 
+				bool willCollide = willVehicleCollide(currentPosition, arrivalPosition, dist); 
 				if(!willCollide){
 					// Lerp by deltaTime covers a fixed fraction of the remaining gap each frame,
 					// so the walk slows as it nears the vehicle and never overshoots.
-					transform.position = Vector3.Lerp(currentPosition, arribalPosition, 1f * Time.deltaTime);
+					transform.position = Vector3.Lerp(currentPosition, arrivalPosition, 1f * Time.deltaTime);
 					// Atan2 gives 0 degrees along +x; subtracting 90 turns the sprite so its up
 					// axis faces the target.
 					transform.rotation = Quaternion.Euler (0, 0, targetAngle - 90);
@@ -128,16 +128,16 @@ public class PedestrianController : MonoBehaviour
 			Vector3 localMoveTow = this.transform.InverseTransformPoint(new Vector3(mv2.x, mv2.y, 0));
 			Vector3 localMoveLeft = localMoveTow;
 			localMoveLeft.y += halfWidth;
-			Vector2 mvLeft = (Vector2)this.transform.TransformPoint (new Vector3 (localMoveLeft.x, localMoveLeft.y, 0));
+			Vector2 mvSide = (Vector2)this.transform.TransformPoint (new Vector3 (localMoveLeft.x, localMoveLeft.y, 0));
 
 			Vector3 localCurrent = this.transform.InverseTransformPoint(new Vector3(cv2.x, cv2.y, 0));
 			Vector3 localCurrentLeft = localCurrent;
 			localCurrentLeft.y += halfWidth;
-			Vector2 cvLeft = (Vector2)this.transform.TransformPoint (new Vector3 (localCurrentLeft.x, localCurrentLeft.y, 0));
+			Vector2 cvSide = (Vector2)this.transform.TransformPoint (new Vector3 (localCurrentLeft.x, localCurrentLeft.y, 0));
 			// The side ray runs diagonally, e.g. dist 3 and halfWidth 0.4 give sqrt(9 + 0.16) ≈
 			// 3.03.
-			float leftdist = Mathf.Sqrt(dist * dist + halfWidth * halfWidth);
-			hits = Physics2D.RaycastAll(cvLeft, mvLeft - cvLeft, leftdist);
+			float sideDist = Mathf.Sqrt(dist * dist + halfWidth * halfWidth);
+			hits = Physics2D.RaycastAll(cvSide, mvSide - cvSide, sideDist);
 
 			if (hits != null && hits.Length > 0) {
 				for (int i=0; i<hits.Length; i++) {
@@ -155,14 +155,14 @@ public class PedestrianController : MonoBehaviour
 			if (!collided) {
 				Vector3 localMoveRight = localMoveTow;
 				localMoveRight.y -= halfWidth;
-				mvLeft = (Vector2)this.transform.TransformPoint (new Vector3 (localMoveRight.x, localMoveRight.y, 0));
+				mvSide = (Vector2)this.transform.TransformPoint (new Vector3 (localMoveRight.x, localMoveRight.y, 0));
 				
 				localCurrent = this.transform.InverseTransformPoint(new Vector3(cv2.x, cv2.y, 0));
 				Vector3 localCurrentRight = localCurrent;
 				localCurrentRight.y -= halfWidth;
-				cvLeft = (Vector2)this.transform.TransformPoint (new Vector3 (localCurrentRight.x, localCurrentRight.y, 0));
+				cvSide = (Vector2)this.transform.TransformPoint (new Vector3 (localCurrentRight.x, localCurrentRight.y, 0));
 				
-				hits = Physics2D.RaycastAll(cvLeft, mvLeft - cvLeft, leftdist);
+				hits = Physics2D.RaycastAll(cvSide, mvSide - cvSide, sideDist);
 				
 				if (hits != null && hits.Length > 0) {
 					for (int i=0; i<hits.Length; i++) {
