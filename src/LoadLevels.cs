@@ -308,7 +308,7 @@ public class LoadLevels : MonoBehaviour {
 	public static string getStringForTimer(long millis) {
         long num = millis / 1000;
 
-        int hours = Mathf.FloorToInt((float)(num / 3600));
+        int hours = Mathf.FloorToInt(num / 3600);
 
         num -= (hours * 3600);
         int sec = (int) num % 60;
@@ -586,11 +586,11 @@ public class LoadLevels : MonoBehaviour {
 		// Requires at least two items, since indices 0 and 1 are both read. The branch maps them
 		// to marketPrice by which product comes first.
 		if (items[0].ProductId.Equals ("coins_1000_prod_id")) {
-			marketPrice [0] = items [0].MarketCurrencyCode + " " + Mathf.Round ((float)(items [0].MarketPriceMicros / 1000000f)) ;
-			marketPrice [1] = items [1].MarketCurrencyCode + " " + Mathf.Round ((float)(items [1].MarketPriceMicros / 1000000f)) ;
+			marketPrice [0] = items [0].MarketCurrencyCode + " " + Mathf.Round (items [0].MarketPriceMicros / 1000000f) ;
+			marketPrice [1] = items [1].MarketCurrencyCode + " " + Mathf.Round (items [1].MarketPriceMicros / 1000000f) ;
 		} else {
-			marketPrice [1] = items [0].MarketCurrencyCode + " " + Mathf.Round ((float)(items [0].MarketPriceMicros / 1000000f)) ;
-			marketPrice [0] = items [1].MarketCurrencyCode + " " + Mathf.Round ((float)(items [1].MarketPriceMicros / 1000000f)) ;
+			marketPrice [1] = items [0].MarketCurrencyCode + " " + Mathf.Round (items [0].MarketPriceMicros / 1000000f) ;
+			marketPrice [0] = items [1].MarketCurrencyCode + " " + Mathf.Round (items [1].MarketPriceMicros / 1000000f) ;
 		}
 	}
 	

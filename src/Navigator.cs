@@ -23,7 +23,7 @@ public class Navigator : MonoBehaviour {
 	void OnTriggerEnter2D (Collider2D collider) {
 		// Colliders are filtered by name, so a waypoint's name must contain "Nav" to be reported.
 		if (collider.name.Contains ("Nav")) {
-			NavPoint navPoint = (NavPoint) collider.gameObject.GetComponent<NavPoint>();
+			NavPoint navPoint = collider.gameObject.GetComponent<NavPoint>();
 			
 			controller.addId(navPoint.directionIds, navPoint.routes, navPoint);
 
@@ -32,7 +32,7 @@ public class Navigator : MonoBehaviour {
 	
 	void OnTriggerExit2D (Collider2D collider) {
 		if (collider.name.Contains ("Nav")) {
-			NavPoint navPoint = (NavPoint) collider.gameObject.GetComponent<NavPoint>();
+			NavPoint navPoint = collider.gameObject.GetComponent<NavPoint>();
 			
 			controller.removeId(navPoint.directionIds, navPoint.routes, navPoint);
 			

@@ -128,12 +128,12 @@ public class PedestrianController : MonoBehaviour
 			Vector3 localMoveTow = this.transform.InverseTransformPoint(new Vector3(mv2.x, mv2.y, 0));
 			Vector3 localMoveLeft = localMoveTow;
 			localMoveLeft.y += halfWidth;
-			Vector2 mvSide = (Vector2)this.transform.TransformPoint (new Vector3 (localMoveLeft.x, localMoveLeft.y, 0));
+			Vector2 mvSide = this.transform.TransformPoint (new Vector3 (localMoveLeft.x, localMoveLeft.y, 0));
 
 			Vector3 localCurrent = this.transform.InverseTransformPoint(new Vector3(cv2.x, cv2.y, 0));
 			Vector3 localCurrentLeft = localCurrent;
 			localCurrentLeft.y += halfWidth;
-			Vector2 cvSide = (Vector2)this.transform.TransformPoint (new Vector3 (localCurrentLeft.x, localCurrentLeft.y, 0));
+			Vector2 cvSide = this.transform.TransformPoint (new Vector3 (localCurrentLeft.x, localCurrentLeft.y, 0));
 			// The side ray runs diagonally, e.g. dist 3 and halfWidth 0.4 give sqrt(9 + 0.16) ≈
 			// 3.03.
 			float sideDist = Mathf.Sqrt(dist * dist + halfWidth * halfWidth);
@@ -155,12 +155,12 @@ public class PedestrianController : MonoBehaviour
 			if (!collided) {
 				Vector3 localMoveRight = localMoveTow;
 				localMoveRight.y -= halfWidth;
-				mvSide = (Vector2)this.transform.TransformPoint (new Vector3 (localMoveRight.x, localMoveRight.y, 0));
+				mvSide = this.transform.TransformPoint (new Vector3 (localMoveRight.x, localMoveRight.y, 0));
 				
 				localCurrent = this.transform.InverseTransformPoint(new Vector3(cv2.x, cv2.y, 0));
 				Vector3 localCurrentRight = localCurrent;
 				localCurrentRight.y -= halfWidth;
-				cvSide = (Vector2)this.transform.TransformPoint (new Vector3 (localCurrentRight.x, localCurrentRight.y, 0));
+				cvSide = this.transform.TransformPoint (new Vector3 (localCurrentRight.x, localCurrentRight.y, 0));
 				
 				hits = Physics2D.RaycastAll(cvSide, mvSide - cvSide, sideDist);
 				
