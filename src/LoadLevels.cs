@@ -306,13 +306,13 @@ public class LoadLevels : MonoBehaviour {
 	/// gives 1 h and 125 s left, so 2 min 5 s and "01:02:05".
 	/// </summary>
 	public static string getStringForTimer(long millis) {
-        long num = millis / 1000;
+        long seconds = millis / 1000;
 
-        int hours = Mathf.FloorToInt(num / 3600);
+        int hours = Mathf.FloorToInt(seconds / 3600);
 
-        num -= (hours * 3600);
-        int sec = (int) num % 60;
-        int min = (int) num / 60;
+        seconds -= (hours * 3600);
+        int sec = (int) seconds % 60;
+        int min = (int) seconds / 60;
         return string.Format("{0:00}:{1:00}:{2:00}", hours, min, sec);
     }
 	
@@ -351,9 +351,9 @@ public class LoadLevels : MonoBehaviour {
 	/// Syncs lock icons and button interactivity for levels 4 and 5 with their gate state.
 	/// </summary>
 	void resetLockImages () {
-		Gate lockImage4 = SoomlaLevelUp.GetGate ("level4Gate");
+		Gate gate4 = SoomlaLevelUp.GetGate ("level4Gate");
 		
-		if (lockImage4.IsOpen ()) {
+		if (gate4.IsOpen ()) {
 			// The null check is needed because GameObject.Find returns null once the lock image
 			// has been deactivated.
 			if( GameObject.Find("LockImage4") != null){
@@ -368,9 +368,9 @@ public class LoadLevels : MonoBehaviour {
 			}
 		}
 		
-		Gate lockImage5 = SoomlaLevelUp.GetGate ("level5Gate");
+		Gate gate5 = SoomlaLevelUp.GetGate ("level5Gate");
 		
-		if (lockImage5.IsOpen ()) {
+		if (gate5.IsOpen ()) {
 			
 			if( GameObject.Find("LockImage5") != null){
 				GameObject.Find ("LockImage5").SetActive (false);
@@ -535,7 +535,7 @@ public class LoadLevels : MonoBehaviour {
 		} else {
 			
 			// The gate ID is built from the level number, e.g. 4 gives "level4Gate".
-			Gate lockImage = SoomlaLevelUp.GetGate ("level" + level + "Gate");
+			Gate gate = SoomlaLevelUp.GetGate ("level" + level + "Gate");
 			
 			int purchasedCoins = PlayerPrefs.GetInt ("coins_purchased", 0);
 			
@@ -547,7 +547,7 @@ public class LoadLevels : MonoBehaviour {
 			
 			PlayerPrefs.SetInt ("coins_purchased",purchasedCoins);
 			
-			lockImage.Open ();
+			gate.Open ();
 		}
 		
 	}
