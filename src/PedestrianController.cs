@@ -43,7 +43,7 @@ public class PedestrianController : MonoBehaviour
 
 		// Checked every frame, so the pedestrian is added to the vehicle's boarding list again on
 		// each frame the vehicle stays at the stop.
-		if (scoring.isPublicVechicleAtPD (pdArea)) {
+		if (scoring.isPublicVehicleAtPD (pdArea)) {
 			controller = scoring.getPublicVehicleAt(pdArea);
 			controller.addPedestrianBoarding (this);
 			this.isEmbarking = true;

@@ -303,22 +303,22 @@ public class Scoring : MonoBehaviour {
                     float dAngle = cnvtAngle - controller.getDecisionAngle();
                     if (dAngle < 0)
                         dAngle = 360 + dAngle;
-                    bool flag = false;
+                    bool isAccepted = false;
                     // The drag is accepted only when it lies within 45 degrees of the vehicle's
                     // decision angle, straight ahead or straight behind; side drags between 45 and
                     // 135 or 225 and 315 degrees place no flag.
                     if (dAngle < 45 || (dAngle > 135 && dAngle < 225) || dAngle > 315) {
-                        flag = true;
+                        isAccepted = true;
                     }
                     else
-                        flag = false;
+                        isAccepted = false;
                     // A drag pointing backwards is turned around by 180 degrees so the vehicle
                     // keeps facing its travel axis; for example a decision angle of 0 and a drag
                     // at 180 gives a heading of 360.
                     if (dAngle > 135 && dAngle < 225) {
                         angle += 180;
                     }
-                    if (flag) {
+                    if (isAccepted) {
                         GameObject newFlag = (GameObject)Instantiate(marker, flagPosition, Quaternion.identity);
                         controller.moveTo(moveToward, angle, newFlag);
                     }
@@ -398,8 +398,8 @@ public class Scoring : MonoBehaviour {
 
                 // A vehicle that cannot start toward its first nav point is destroyed at once and
                 // not counted.
-                bool flag = controller.tryToMove(navPoint.transform.position);
-                if (flag) {
+                bool gotMove = controller.tryToMove(navPoint.transform.position);
+                if (gotMove) {
                     lastCreateTime = Time.time;
                     currentGameVehicles++;
                 }
@@ -441,8 +441,8 @@ public class Scoring : MonoBehaviour {
                     controller.route = 1;
                     scorer[direction].addNewVehicle(vehicle);
 
-                    bool flag = controller.tryToMove(navPoint.transform.position);
-                    if (flag) {
+                    bool gotMove = controller.tryToMove(navPoint.transform.position);
+                    if (gotMove) {
                         lastCreateTime = Time.time;
                         currentGameVehicles++;
                     }
@@ -472,8 +472,8 @@ public class Scoring : MonoBehaviour {
         Collider2D[] overlapColliders = Physics2D.OverlapCircleAll(at, 0.5f);
         // A spot counts as free when nothing overlaps it or the first collider found is a
         // boundary; other colliders in the list are not checked.
-        bool condition = (overlapColliders.Length < 1) || overlapColliders[0].name.Contains("Boundary");
-        if (condition) {
+        bool isFree = (overlapColliders.Length < 1) || overlapColliders[0].name.Contains("Boundary");
+        if (isFree) {
             GameObject pedestrian = (GameObject)Instantiate(Resources.Load<GameObject>("others/Pedestrian"), at, Quaternion.Euler(0, 0, angle));
 
             pedestrian.name = "Pedestrian" + (++pedestrianCount);
@@ -613,7 +613,7 @@ public class Scoring : MonoBehaviour {
         publicVehicles.Remove(pdArea);
     }
 
-    public bool isPublicVechicleAtPD(int pdArea) {
+    public bool isPublicVehicleAtPD(int pdArea) {
         return publicVehicles.ContainsKey(pdArea);
     }
 
