@@ -41,13 +41,10 @@ public class HelpController : MonoBehaviour {
 		btnText.text = languageManager.GetTextValue ("Tutorial.Btn.Next");
 
 		//shows first help
-		GameObject tmpObj = helpObjects [0];
-		tmpObj.SetActive (true);
+		currentObject = helpObjects [0];
+		currentObject.SetActive (true);
 
 		helpText = GameObject.Find ("HelpText").GetComponent<Text> ();
-		currentObject = tmpObj;
-
-		currentObject.SetActive(true);
 		helpText.text = languageManager.GetTextValue (helpTexts [0]);
 
 	}

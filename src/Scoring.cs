@@ -123,10 +123,9 @@ public class Scoring : MonoBehaviour {
 
         maxTimeLeft = (int)(jsonObject["maxTimeLeft"].n);
         timeLeft = maxTimeLeft;
-        // mins is never shown; the label shows only secs, so maxTimeLeft above 59 seconds displays
-        // only the remainder.
+        // The label shows only secs, so maxTimeLeft above 59 seconds displays only the
+        // remainder.
         int secs = timeLeft % 60;
-        int mins = timeLeft / 60;
         timeText.text = string.Format("{0:00}", secs);
 
         //Decides time threshold for each level
@@ -654,9 +653,8 @@ public class Scoring : MonoBehaviour {
         while (timeLeft > 0) {
             yield return new WaitForSeconds(1);
             timeLeft--;
-            int secs = timeLeft;
 
-            timeText.text = string.Format("{0:00}", secs);
+            timeText.text = string.Format("{0:00}", timeLeft);
 
             timeSpent.text = LoadLevels.getStringForTimer(currentLevel.GetPlayDurationMillis());
 
