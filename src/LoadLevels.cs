@@ -458,19 +458,19 @@ public class LoadLevels : MonoBehaviour {
 	public void lockImage3 () {
 		selectedCoins = 500;
 		selectedLevel = 3;
-		launchDialog (3, 500);
+		launchDialog (selectedLevel, selectedCoins);
 	}
 	
 	public void lockImage4 () {
 		selectedCoins = 1000;
 		selectedLevel = 4;
-		launchDialog (4, 1000);
+		launchDialog (selectedLevel, selectedCoins);
 	}
 	
 	public void lockImage5 () {
 		selectedCoins = 1000;
 		selectedLevel = 5;
-		launchDialog (5, 1000);
+		launchDialog (selectedLevel, selectedCoins);
 	}
 	
 	public void closeDialog () {
