@@ -34,7 +34,7 @@ public class StoreAssets : IStoreAssets {
     public VirtualCurrencyPack[] GetCurrencyPacks() {
         // Only the 1000 and 2000 packs are offered; the 100 and 500 packs are defined but not
         // returned here.
-        return new VirtualCurrencyPack[]{THOU_HUND_COIN_PACK, TWO_THOU_COIN_PACK};
+        return new VirtualCurrencyPack[]{THOU_COIN_PACK, TWO_THOU_COIN_PACK};
     }
 
 	/// <summary>
@@ -77,7 +77,7 @@ public class StoreAssets : IStoreAssets {
 	/// <summary>
 	/// Market product ids must match the ones registered in the app store listing.
 	/// </summary>
-	public static VirtualCurrencyPack THOU_HUND_COIN_PACK = new VirtualCurrencyPack(
+	public static VirtualCurrencyPack THOU_COIN_PACK = new VirtualCurrencyPack(
 		"1000 Coins", 
 		"1000 coin currency units",
 		"coins_1000_ID",
